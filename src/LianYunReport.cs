@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public static class LianYunReport
+{
+	public static void Init()
+	{
+
+	}
+
+	static void OnUpdate()
+	{
+
+	}
+
+	public static void ReportPhase(LianYunPhase phase)
+	{
+
+	}
+}

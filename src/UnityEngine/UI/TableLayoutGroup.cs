@@ -1,0 +1,90 @@
+/*
+ * Gives table cells equal sizes per column. The group's children are rows and their children are
+ * cells. On the axis across the stacking direction, each cell's best size is replaced by the
+ * largest best size in its column, and then each row recalculates itself. Sizes are gathered in a
+ * static 32 by 32 grid shared by all instances.
+ */
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI {
+	[AddComponentMenu ("Layout/Table Layout Group", 151)]
+	[RequireComponent (typeof (HorizontalOrVerticalLayoutGroup))]
+	public class TableLayoutGroup : LayoutCalculate
+	{
+		private static float[,] s_tabPos = new float[32, 32];
+
+		public override void CalculateChildrenLayout (int axis) {
+			var group = state.GetGroup() as HorizontalOrVerticalLayoutGroup;
+			// Cells are measured on the axis across the row stacking: axis 1 for a horizontal
+			// group, axis 0 otherwise.
+			int group_axis = group.IsHorz ? 1 : 0;
+
+			if (axis != group_axis) {
+				return;
+			}
+
+			var children = state.GetChildrenLayout();
+			int childrenCount = children.Count;
+
+			// 地址重置
+			for (int y=0; y<32; ++y) {
+				for (int x=0; x<32; ++x) {
+					// Slots without a cell keep float.MinValue, so they never win a column
+					// maximum.
+					s_tabPos[y, x] = float.MinValue;
+				}
+			}
+
+			// 最大元素数量
+			int count = 0;
+
+			for (int y=0; y<childrenCount; ++y) {
+				var row = children[y];
+				var rowChildren = row.GetChildrenLayout();
+				int rowChildrenCount = rowChildren.Count;
+
+				if(count < rowChildrenCount) {
+					count = rowChildrenCount;
+				}
+
+				for (int x=0; x<rowChildrenCount; ++x) {
+					var cell = rowChildren[x];
+
+					s_tabPos[y, x] = cell.GetBestSize(group_axis);
+				}
+			}
+
+			// 设置宽度
+			for(int centerTab = 0; centerTab < count; centerTab++) {
+				float maxSize = s_tabPos[0, centerTab];
+
+				for (int frontTab = 1; frontTab < childrenCount; frontTab++) {
+					float w = s_tabPos[frontTab, centerTab];
+
+					if(w > maxSize) {
+						maxSize = w;
+					}
+				}
+
+				// Row 0 doubles as the result row that holds each column's maximum.
+				s_tabPos[0, centerTab] = maxSize;
+			}
+
+			for (int y=0; y<childrenCount; ++y) {
+				var row = children[y];
+				var rowChildren = row.GetChildrenLayout();
+				int rowChildrenCount = rowChildren.Count;
+
+				for (int x=0; x<rowChildrenCount; ++x) {
+					var cell = rowChildren[x];
+
+					cell.SetBestSize(group_axis, s_tabPos[0, x]);
+				}
+
+				// Each row recalculates only after all its cells have their column sizes.
+				row.CalculateSelfLayout(axis);
+			}
+		}
+	}
+}

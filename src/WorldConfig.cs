@@ -1,0 +1,216 @@
+using System.Collections;
+using System.Collections.Generic;
+
+public static class WorldConfig
+{
+	//----------------------------------------
+
+	public class LangInfo
+	{
+		public string id;
+		public string[] langs;
+		public string reserve;
+	}
+
+	public class AreaInfo
+	{
+		public string id;
+		public string title;
+		public string country;
+		public string lang;
+		public int timezone;
+		public string goto_area;
+		public string domain;
+		public string ips;
+		public string[] locations;
+		public string closed_info;
+		public string closed_url;
+		public string reserve;
+
+		public bool IsClosed { get { return !string.IsNullOrEmpty(closed_info); } }
+		public bool CanSelect
+		{
+			get
+			{
+				if (!id.StartsWith("world")) { return false; }
+				// 关闭的服
+				if (!string.IsNullOrEmpty(closed_info)) { return false; }
+				if (!string.IsNullOrEmpty(goto_area)) { return false; }
+				return true;
+			}
+		}
+	}
+
+	static List<LangInfo> _langs;
+	static List<AreaInfo> _areas;
+
+	//----------------------------------------
+	public static bool Load(bool use_extern)
+	{
+		string ss = LocalDataLoader.Load_WorldConfig(use_extern);
+		if (ss == null)
+		{
+			Log.LogError("cant load world-config");
+			return false;
+		}
+		Hashtable data = MiniJSON.JsonDecode(ss) as Hashtable;
+		if (data == null)
+		{
+			Log.LogError("cant parse world-config");
+			return false;
+		}
+
+		try
+		{
+			_langs = new List<LangInfo>();
+			Hashtable langs = data["langs"] as Hashtable;
+			foreach (DictionaryEntry kv in langs)
+			{
+				string area_id = (string)kv.Key;
+				Hashtable ht = (Hashtable)kv.Value;
+
+				LangInfo info = ParseLangInfo(area_id, ht);
+				_langs.Add(info);
+			}
+		}
+		catch (System.Exception e)
+		{
+			MyExpception.HandleException(e);
+			Log.LogError("cant parse langs");
+			return false;
+		}
+
+		try
+		{
+			_areas = new List<AreaInfo>();
+			Hashtable routers = data["areas"] as Hashtable;
+			foreach (DictionaryEntry kv in routers)
+			{
+				string area_id = (string)kv.Key;
+				Hashtable ht = (Hashtable)kv.Value;
+
+				AreaInfo info = ParseAreaInfo(area_id, ht);
+				_areas.Add(info);
+			}
+		}
+		catch (System.Exception e)
+		{
+			MyExpception.HandleException(e);
+			Log.LogError("cant parse areas");
+			return false;
+		}
+
+		return true;
+	}
+
+	static AreaInfo ParseAreaInfo(string id, Hashtable ht)
+	{
+		return new AreaInfo()
+		{
+			id = id,
+			title = (string)ht["title"],
+			country = (string)ht["country"],
+			lang = (string)ht["lang"],
+			timezone = (int)ht["timezone"],
+			goto_area = (string)ht["goto_area"],
+			domain = (string)ht["domain"],
+			ips = (string)ht["ips"],
+			locations = StringUtils.ParseStringArr((string)ht["locations"], ','),
+			closed_info = (string)ht["closed_info"],
+			closed_url = (string)ht["closed_url"],
+			reserve = (string)ht["reserve"],
+		};
+	}
+
+	static LangInfo ParseLangInfo(string id, Hashtable ht)
+	{
+		return new LangInfo()
+		{
+			id = id,
+			langs = StringUtils.ParseStringArr((string)ht["langs"], ','),
+			reserve = (string)ht["reserve"],
+		};
+	}
+
+	//----------------------------------------
+	public static List<LangInfo> GetLangList()
+	{
+		return _langs;
+	}
+
+	public static LangInfo GetLang(string lang_id)
+	{
+		return _langs.Find(x => x.id == lang_id);
+	}
+	//----------------------------------------
+	public static List<AreaInfo> GetAreaList()
+	{
+		return _areas;
+	}
+
+	public static string GetLandIdByDevice(string device_lang_id, string device_location_id)
+	{
+		if (device_lang_id == "zh")
+		{
+			if (device_location_id == "CN")
+			{
+				device_lang_id = "zh-cn";
+			}
+			else
+			{
+				device_lang_id = "zh-tw";
+			}
+		}
+
+		foreach (var kv in _langs)
+		{
+			if (kv.langs == null) { continue; }
+			if (System.Array.IndexOf(kv.langs, device_lang_id) >= 0)
+			{
+				return kv.id;
+			}
+		}
+		return "en";
+	}
+
+	public static AreaInfo GetAreaByDevice(string device_location_id)
+	{
+		foreach (var kv in _areas)
+		{
+			if (kv.locations == null) { continue; }
+			if (System.Array.IndexOf(kv.locations, device_location_id) >= 0)
+			{
+				return Translate(kv);
+			}
+		}
+
+		return null;
+	}
+
+	static AreaInfo Translate(AreaInfo info)
+	{
+		if (!string.IsNullOrEmpty(info.goto_area))
+		{
+			info = GetAreaInfo(info.goto_area);
+		}
+
+		return info;
+	}
+
+	public static string GetSdkLangId(string lang_id)
+	{
+		switch (lang_id)
+		{
+			case "cn": return "zh-cn";
+			case "tw": return "zh-tw";
+		}
+		return lang_id;
+	}
+
+	//----------------------------------------
+
+	public static AreaInfo GetAreaInfo(string area_id)
+	{
+		return _areas.Find(x => x.id == area_id);
+	}
+}
