@@ -287,7 +287,7 @@ public static class App
 		WWWLoader.EnableInfo = config.trace_www;
 	}
 
-	public static string LoadAreaConfig(string area_id)
+	public static string LoadAreaConfig(string area_id = null)
 	{
 		// Reads the same "area_id" key that SaveAreaConfig writes, passing the argument as the
 		// second value to GetString.
@@ -299,7 +299,7 @@ public static class App
 		MyPlayerPrefs.SetString("area_id", area_id);
     }
 
-	public static string LoadLangConfig(string lang_id)
+	public static string LoadLangConfig(string lang_id = null)
 	{
 		return MyPlayerPrefs.GetString("lang_id", lang_id);
 	}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Test;
 
 public static class LianYunReport
 {

@@ -110,7 +110,10 @@ namespace UnityEngine.EventSystems
 			{
 				if (SetPropertyUtility.SetStruct(ref m_IgnoreLayout, value))
 				{
-					SetLayoutDirty();
+					// 布局根节点会变: 原来的根和新的根都要重新计算
+					layoutRoot.SetLayoutDirtySelf();
+					_layout_root = null;
+					layoutRoot.SetLayoutDirtySelf();
 				}
 			}
 		}

@@ -212,7 +212,7 @@ namespace UnityEngine.UI
 			
 			int	i1 = tag.index+tag.display_text.Length;
 			// Splits the link's characters into per-line runs: a run grows until a glyph that
-			// isn't zero-width starts left of the run's first glyph, which marks a wrap. For
+			// isn't zero-width starts at or left of the run's first glyph, which marks a wrap. For
 			// example, glyphs at x 100, 110, 120, 0, 10 give runs 0–2 and 3–4.
 			for (int i = i0; i < i1; )
 			{
@@ -225,7 +225,7 @@ namespace UnityEngine.UI
 					if (x2 == x1)
 						continue;
 					
-					if (x1 < x0) break;
+					if (x1 <= x0) break;
 				}
 				
 				AddUnderLine(vbo, i, j-1);
@@ -246,10 +246,10 @@ namespace UnityEngine.UI
 			// thick; only quads whose bottom lies below their top are counted.
 			for (int i = i0; i <= i1; i += 4)
 			{
-				float y0 = _pos_list[i].y;		// 上
-				float y1 = _pos_list[i+3].y;	// 下
-				if (y1 < y0 && y1 < minY)
-					minY = y1;
+				float top = _pos_list[i].y;		// 上
+				float bottom = _pos_list[i+3].y;	// 下
+				if (bottom < top && bottom < minY)
+					minY = bottom;
 			}
 			float	y0 = minY-1;
 			float	y1 = y0-1;

@@ -144,7 +144,6 @@ namespace UnityEngine.UI
 					
 					// 收尾标记
 					InsertTextTag(i, end_tag);
-					i++;
 				}
 			}
 		}
@@ -258,9 +257,10 @@ namespace UnityEngine.UI
 				}
 			}
 			
+			// A '<' without a '>' leaves i one past the end, so the text runs to len.
 			if (i0 >= 0)
 			{
-				AddTag(RT_TagType.Text, i0, i);
+				AddTag(RT_TagType.Text, i0, len);
 			}
 		}
 		

@@ -1,0 +1,232 @@
+// Stand-in for the Unity 4.6 engine: Ray, LayerMask, UIVertex and the engine's small enums.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		Vector3 m_Origin;
+		Vector3 m_Direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			m_Origin = origin;
+			m_Direction = direction.normalized;
+		}
+
+		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+
+		public Vector3 GetPoint(float distance)
+		{
+			return m_Origin + m_Direction * distance;
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);
+		}
+	}
+
+	public struct LayerMask
+	{
+		// The layers every project has; the rest are unnamed here.
+		static readonly string[] s_LayerNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+
+		int m_Mask;
+
+		public int value { get { return m_Mask; } set { m_Mask = value; } }
+
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+
+		public static implicit operator LayerMask(int intVal)
+		{
+			LayerMask m;
+			m.m_Mask = intVal;
+			return m;
+		}
+
+		public static int NameToLayer(string layerName)
+		{
+			for (int i = 0; i < s_LayerNames.Length; i++)
+			{
+				if (s_LayerNames[i] != null && s_LayerNames[i] == layerName)
+					return i;
+			}
+			return -1;
+		}
+
+		public static string LayerToName(int layer)
+		{
+			if (layer >= 0 && layer < s_LayerNames.Length && s_LayerNames[layer] != null)
+				return s_LayerNames[layer];
+			return string.Empty;
+		}
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (string name in layerNames)
+			{
+				int layer = NameToLayer(name);
+				if (layer != -1)
+					mask |= 1 << layer;
+			}
+			return mask;
+		}
+	}
+
+	/// <summary>
+	/// One vertex of UI geometry as a CanvasRenderer takes it.
+	/// </summary>
+	public struct UIVertex
+	{
+		public Vector3 position;
+		public Vector3 normal;
+		public Color32 color;
+		public Vector2 uv0;
+		public Vector2 uv1;
+		public Vector4 tangent;
+
+		/// <summary>
+		/// A white vertex at the origin facing the viewer, the start of every generated vertex.
+		/// </summary>
+		public static readonly UIVertex simpleVert = new UIVertex
+		{
+			position = Vector3.zero,
+			normal = Vector3.back,
+			tangent = new Vector4(1f, 0f, 0f, -1f),
+			color = new Color32(255, 255, 255, 255),
+			uv0 = Vector2.zero,
+			uv1 = Vector2.zero,
+		};
+	}
+
+	public enum TextAnchor
+	{
+		UpperLeft,
+		UpperCenter,
+		UpperRight,
+		MiddleLeft,
+		MiddleCenter,
+		MiddleRight,
+		LowerLeft,
+		LowerCenter,
+		LowerRight,
+	}
+
+	[Flags]
+	public enum HideFlags
+	{
+		None = 0,
+		HideInHierarchy = 1,
+		HideInInspector = 2,
+		DontSave = 4,
+		NotEditable = 8,
+		HideAndDontSave = HideInHierarchy | DontSave | NotEditable,
+		DontUnloadUnusedAsset = 32,
+	}
+
+	public enum Space
+	{
+		World,
+		Self,
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public enum LogType
+	{
+		Error,
+		Assert,
+		Warning,
+		Log,
+		Exception,
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0,
+		OSXPlayer = 1,
+		WindowsPlayer = 2,
+		OSXWebPlayer = 3,
+		OSXDashboardPlayer = 4,
+		WindowsWebPlayer = 5,
+		WindowsEditor = 7,
+		IPhonePlayer = 8,
+		PS3 = 9,
+		XBOX360 = 10,
+		Android = 11,
+		LinuxPlayer = 13,
+		WebGLPlayer = 17,
+		WP8Player = 20,
+	}
+
+	public enum FontStyle
+	{
+		Normal,
+		Bold,
+		Italic,
+		BoldAndItalic,
+	}
+
+	public enum HorizontalWrapMode
+	{
+		Wrap,
+		Overflow,
+	}
+
+	public enum VerticalWrapMode
+	{
+		Truncate,
+		Overflow,
+	}
+
+	public enum RenderMode
+	{
+		ScreenSpaceOverlay,
+		ScreenSpaceCamera,
+		WorldSpace,
+	}
+
+	public enum CameraClearFlags
+	{
+		Skybox = 1,
+		SolidColor = 2,
+		Color = 2,
+		Depth = 3,
+		Nothing = 4,
+	}
+
+	public enum FilterMode
+	{
+		Point,
+		Bilinear,
+		Trilinear,
+	}
+
+	public enum TextureWrapMode
+	{
+		Repeat,
+		Clamp,
+	}
+
+	public enum TextureFormat
+	{
+		Alpha8 = 1,
+		ARGB4444 = 2,
+		RGB24 = 3,
+		RGBA32 = 4,
+		ARGB32 = 5,
+		RGB565 = 7,
+		DXT1 = 10,
+		DXT5 = 12,
+		RGBA4444 = 13,
+		BGRA32 = 14,
+	}
+}

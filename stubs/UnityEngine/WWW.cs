@@ -1,0 +1,123 @@
+// Stand-in for the Unity 4.6 engine: WWW, a real HTTP request run on a worker thread.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+
+namespace UnityEngine
+{
+	// GET, or POST when post data is given; a "Host" header names the host the request is for while
+	// the URL gives the address it goes to. error is null on success, else the status or the failure.
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseProxy = false });
+
+		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
+		volatile bool m_IsDone;
+		string m_Error;
+		byte[] m_Bytes = new byte[0];
+		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
+
+		public string url { get; private set; }
+
+		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
+
+		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
+
+		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDictionary(headers)) { }
+
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			this.url = url;
+			var copy = headers == null ? new Dictionary<string, string>() : new Dictionary<string, string>(headers);
+			System.Threading.Tasks.Task.Run(() => Run(url, postData, copy));
+		}
+
+		static Dictionary<string, string> ToDictionary(Hashtable headers)
+		{
+			var d = new Dictionary<string, string>();
+			if (headers != null)
+			{
+				foreach (DictionaryEntry e in headers) d[e.Key.ToString()] = e.Value == null ? string.Empty : e.Value.ToString();
+			}
+			return d;
+		}
+
+		void Run(string address, byte[] postData, Dictionary<string, string> headers)
+		{
+			try
+			{
+				if (address.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+				{
+					m_Bytes = File.ReadAllBytes(new Uri(address).LocalPath);
+					return;
+				}
+				using (var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, address))
+				{
+					if (postData != null)
+					{
+						request.Content = new ByteArrayContent(postData);
+						request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+					}
+					foreach (var h in headers)
+					{
+						if (string.Equals(h.Key, "Host", StringComparison.OrdinalIgnoreCase)) request.Headers.Host = h.Value;
+						else if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+						{
+							request.Content.Headers.Remove(h.Key);
+							request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+						}
+					}
+					using (HttpResponseMessage response = s_Client.SendAsync(request, m_Cancel.Token).GetAwaiter().GetResult())
+					{
+						m_Bytes = response.Content.ReadAsByteArrayAsync(m_Cancel.Token).GetAwaiter().GetResult();
+						var rh = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+						rh["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
+						foreach (var h in response.Headers) rh[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+						foreach (var h in response.Content.Headers) rh[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+						m_ResponseHeaders = rh;
+						if (!response.IsSuccessStatusCode) m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				Exception inner = e;
+				while (inner.InnerException != null) inner = inner.InnerException;
+				m_Error = inner.Message;
+			}
+			finally
+			{
+				m_IsDone = true;
+			}
+		}
+
+		public bool isDone { get { return m_IsDone; } }
+
+		public string error { get { return m_IsDone ? m_Error : null; } }
+
+		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
+
+		public string text
+		{
+			get
+			{
+				byte[] b = bytes;
+				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
+			}
+		}
+
+		public Dictionary<string, string> responseHeaders { get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(); } }
+
+		public float progress { get { return m_IsDone ? 1f : 0f; } }
+
+		public void Dispose()
+		{
+			if (!m_IsDone) m_Cancel.Cancel();
+		}
+	}
+}
