@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 // Serves the files under WwwRoot; the query is ignored. A .php file is a page whose text has
@@ -59,8 +60,18 @@ public class PlatformServer
 		Port = new Uri(address).Port;
 	}
 
+	// until Ctrl+C or SIGTERM
+	public void WaitForShutdown()
+	{
+		_app.WaitForShutdown();
+	}
+
 	public void Stop()
 	{
+		if (_app == null)
+		{
+			return;
+		}
 		_app.StopAsync().GetAwaiter().GetResult();
 		_app.DisposeAsync().AsTask().GetAwaiter().GetResult();
 		_app = null;

@@ -1,7 +1,6 @@
 // Stands in for the game's platform server: runs PlatformServer over www/ beside the program until Ctrl+C.
 using System;
 using System.IO;
-using System.Threading;
 
 static class Program
 {
@@ -13,13 +12,7 @@ static class Program
 		server.Start(port);
 		Console.WriteLine("platform server on http://127.0.0.1:{0}/, www: {1}", server.Port, server.WwwRoot);
 
-		ManualResetEvent quit = new ManualResetEvent(false);
-		Console.CancelKeyPress += (sender, e) =>
-		{
-			e.Cancel = true;
-			quit.Set();
-		};
-		quit.WaitOne();
+		server.WaitForShutdown();
 		server.Stop();
 	}
 }

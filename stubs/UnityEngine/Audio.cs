@@ -1,14 +1,12 @@
 // Stand-in for the Unity 4.6 engine: AudioSource, AudioListener and AudioClip. Nothing is heard;
 // a source plays its clip by the real (unscaled) clock and stops at its end unless it loops.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
 		int m_Samples;
-		int m_Channels;
 		int m_Frequency;
 
 		AudioClip()
@@ -23,15 +21,11 @@ namespace UnityEngine
 			var c = new AudioClip();
 			c.name = name;
 			c.m_Samples = lengthSamples;
-			c.m_Channels = channels;
 			c.m_Frequency = frequency;
 			return c;
 		}
 
 		public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
-		public int samples { get { return m_Samples; } }
-		public int channels { get { return m_Channels; } }
-		public int frequency { get { return m_Frequency; } }
 	}
 
 	public sealed class AudioListener : Behaviour
@@ -62,10 +56,8 @@ namespace UnityEngine
 	{
 		AudioClip m_Clip;
 		float m_Volume = 1f;
-		float m_Pitch = 1f;
 		bool m_Loop;
 		bool m_Mute;
-		bool m_PlayOnAwake = true;
 		bool m_Playing;
 		bool m_Paused;
 		float m_Position;
@@ -73,15 +65,8 @@ namespace UnityEngine
 
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public float pitch { get { return m_Pitch; } set { Sync(); m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { Sync(); m_Loop = value; } }
 		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-
-		/// <summary>
-		/// Seconds into the clip.
-		/// </summary>
-		public float time { get { Sync(); return m_Position; } set { Sync(); m_Position = Math.Max(0f, value); } }
 
 		public bool isPlaying { get { Sync(); return m_Playing && !m_Paused; } }
 
@@ -91,7 +76,7 @@ namespace UnityEngine
 			float now = Time.unscaledTime;
 			if (m_Playing && !m_Paused && !AudioListener.pause)
 			{
-				m_Position += Math.Max(0f, now - m_LastSync) * m_Pitch;
+				m_Position += Math.Max(0f, now - m_LastSync);
 				float len = m_Clip == null ? 0f : m_Clip.length;
 				if (m_Loop && len > 0f)
 				{

@@ -21,12 +21,6 @@ namespace UnityEngine
 			else m_GameObject.name = value;
 		}
 
-		public string tag
-		{
-			get { return m_GameObject.tag; }
-			set { m_GameObject.tag = value; }
-		}
-
 		public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
 
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
@@ -44,8 +38,6 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInChildren(includeInactive, results); }
 		public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
-		public void GetComponentsInParent<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInParent(includeInactive, results); }
 
 		internal override void DestroyNow()
 		{
@@ -99,11 +91,6 @@ namespace UnityEngine
 		public MonoBehaviour()
 		{
 			useGUILayout = true;
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 
 		//---------------- lifecycle, driven by GameObject and PlayerLoop
@@ -187,11 +174,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		internal bool HasMessage(string name)
-		{
-			return FindMessage(GetType(), name) != null;
-		}
-
 		// Calls the message if the class has it; an exception is logged, as the engine does.
 		internal object SendMessageTo(string name, object arg = null)
 		{
@@ -215,26 +197,13 @@ namespace UnityEngine
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (m_Destroyed || !m_GameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
 				return null;
 			}
 			var co = new Coroutine(this, routine);
 			Coroutine.s_Running.Add(co);
 			co.Advance();
 			return co;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in Coroutine.s_Running.ToArray())
-			{
-				if (co.m_Owner == this && co.m_Routine == routine) co.Stop();
-			}
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && routine.m_Owner == this) routine.Stop();
 		}
 
 		public void StopAllCoroutines()
@@ -246,34 +215,15 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float m_Seconds;
-
-		public WaitForSeconds(float seconds)
-		{
-			m_Seconds = seconds;
-		}
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	// A running coroutine: resumed once a frame after Update when what it yielded is ready (null:
-	// the next frame; WaitForSeconds; a Coroutine or IEnumerator: when that one ends; a WWW: when done).
-	public sealed class Coroutine : YieldInstruction
+	// A running coroutine: resumed once a frame after Update when what it yielded is ready (a
+	// Coroutine or IEnumerator: when that one ends; anything else: the next frame).
+	public sealed class Coroutine
 	{
 		internal static readonly List<Coroutine> s_Running = new List<Coroutine>();
 
 		internal readonly MonoBehaviour m_Owner;
-		internal readonly IEnumerator m_Routine;
+		readonly IEnumerator m_Routine;
 		object m_Wait;
-		float m_WaitUntil;
 		int m_LastFrame = -1;
 		internal bool m_Done;
 
@@ -304,20 +254,14 @@ namespace UnityEngine
 				return;
 			}
 			m_Wait = m_Routine.Current;
-			WaitForSeconds w = m_Wait as WaitForSeconds;
-			if (w != null) m_WaitUntil = Time.time + w.m_Seconds;
 			IEnumerator nested = m_Wait as IEnumerator;
 			if (nested != null) m_Wait = m_Owner.StartCoroutine(nested);
 		}
 
 		bool Ready()
 		{
-			if (m_Wait is WaitForSeconds) return Time.time >= m_WaitUntil;
 			Coroutine c = m_Wait as Coroutine;
-			if (c != null) return c.m_Done;
-			WWW www = m_Wait as WWW;
-			if (www != null) return www.isDone;
-			return true;
+			return c == null || c.m_Done;
 		}
 
 		internal void Stop()

@@ -6,9 +6,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	/// <summary>
 	/// Keeps the listeners in the order they were added; one added twice is called twice.
@@ -42,16 +39,6 @@ namespace UnityEngine.Events
 		{
 			return m_Calls.ToArray();
 		}
-
-		public int GetListenerCount()
-		{
-			return m_Calls.Count;
-		}
-
-		public override string ToString()
-		{
-			return base.ToString() + " " + GetType().FullName;
-		}
 	}
 
 	[Serializable]
@@ -77,45 +64,6 @@ namespace UnityEngine.Events
 		{
 			foreach (Delegate d in GetCalls())
 				((UnityAction<T0>)d)(arg0);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (Delegate d in GetCalls())
-				((UnityAction<T0, T1>)d)(arg0, arg1);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-		{
-			foreach (Delegate d in GetCalls())
-				((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-		{
-			foreach (Delegate d in GetCalls())
-				((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
 		}
 	}
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static Color backgroundColor = Color.white;
 		public static Color contentColor = Color.white;
 		public static bool enabled = true;
-		public static bool changed;
 		public static int depth;
 
 		public static GUISkin skin
@@ -39,7 +38,6 @@ namespace UnityEngine
 			s_Items = new List<string>();
 			color = backgroundColor = contentColor = Color.white;
 			enabled = true;
-			changed = false;
 		}
 
 		internal static List<string> EndFrame()
@@ -78,47 +76,25 @@ namespace UnityEngine
 			return enabled && Input.GetMouseButtonUp(0) && r.Contains(Input.guiMousePosition);
 		}
 
-		public static void Label(Rect position, string text) { Label(position, new GUIContent(text), skin.label); }
-		public static void Label(Rect position, string text, GUIStyle style) { Label(position, new GUIContent(text), style); }
-		public static void Label(Rect position, GUIContent content) { Label(position, content, skin.label); }
+		public static void Label(Rect position, string text) { Label(position, text, skin.label); }
 
-		public static void Label(Rect position, GUIContent content, GUIStyle style)
+		public static void Label(Rect position, string text, GUIStyle style)
 		{
-			Add("label", position, Quote(content.text));
+			Add("label", position, Quote(text));
 		}
 
-		public static void Box(Rect position, string text) { Box(position, new GUIContent(text), skin.box); }
-		public static void Box(Rect position, string text, GUIStyle style) { Box(position, new GUIContent(text), style); }
+		public static bool Button(Rect position, string text) { return Button(position, text, skin.button); }
 
-		public static void Box(Rect position, GUIContent content, GUIStyle style)
+		public static bool Button(Rect position, string text, GUIStyle style)
 		{
-			Add("box", position, Quote(content.text));
+			Add("button", position, Quote(text));
+			return Hit(position);
 		}
 
-		public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text), skin.button); }
-		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text), style); }
-		public static bool Button(Rect position, GUIContent content) { return Button(position, content, skin.button); }
-
-		public static bool Button(Rect position, GUIContent content, GUIStyle style)
+		public static bool Toggle(Rect position, bool value, string text)
 		{
-			Add("button", position, Quote(content.text));
-			bool hit = Hit(position);
-			if (hit) changed = true;
-			return hit;
-		}
-
-		public static bool Toggle(Rect position, bool value, string text) { return Toggle(position, value, new GUIContent(text), skin.toggle); }
-		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Toggle(position, value, new GUIContent(text), style); }
-		public static bool Toggle(Rect position, bool value, GUIContent content) { return Toggle(position, value, content, skin.toggle); }
-
-		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style)
-		{
-			if (Hit(position))
-			{
-				value = !value;
-				changed = true;
-			}
-			Add("toggle", position, (value ? "on " : "off ") + Quote(content.text));
+			if (Hit(position)) value = !value;
+			Add("toggle", position, (value ? "on " : "off ") + Quote(text));
 			return value;
 		}
 
@@ -127,149 +103,53 @@ namespace UnityEngine
 			if (image == null) return;
 			Add("texture", position, image.name);
 		}
-
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend = true, float imageAspect = 0f)
-		{
-			DrawTexture(position, image);
-		}
-	}
-
-	public enum ScaleMode
-	{
-		StretchToFill,
-		ScaleAndCrop,
-		ScaleToFit,
-	}
-
-	public enum TextClipping
-	{
-		Overflow,
-		Clip,
 	}
 
 	public class GUIStyleState
 	{
 		public Color textColor = Color.black;
 		public Texture2D background;
-
-		internal GUIStyleState Clone()
-		{
-			return new GUIStyleState { textColor = textColor, background = background };
-		}
 	}
 
 	public class GUIContent
 	{
 		public string text = string.Empty;
-		public Texture image;
-		public string tooltip = string.Empty;
 
-		public static GUIContent none { get { return new GUIContent(string.Empty); } }
-
-		public GUIContent() { }
 		public GUIContent(string text) { this.text = text ?? string.Empty; }
-		public GUIContent(Texture image) { this.image = image; }
-		public GUIContent(string text, Texture image) : this(text) { this.image = image; }
-		public GUIContent(string text, string tooltip) : this(text) { this.tooltip = tooltip ?? string.Empty; }
-		public GUIContent(GUIContent src) : this(src.text, src.image) { tooltip = src.tooltip; }
 	}
 
 	public class GUIStyle
 	{
-		// The size a style draws with when its fontSize and its font's are 0.
+		// The size a style draws with when its fontSize is 0.
 		const int DefaultFontSize = 13;
 
 		public string name = string.Empty;
-		public Font font;
 		public int fontSize;
-		public FontStyle fontStyle;
 		public TextAnchor alignment;
 		public bool wordWrap;
-		public bool richText = true;
-		public TextClipping clipping;
 		public Vector2 contentOffset;
-		public float fixedWidth;
-		public float fixedHeight;
-		public bool stretchWidth = true;
-		public bool stretchHeight;
-		public RectOffset padding = new RectOffset();
-		public RectOffset margin = new RectOffset();
-		public RectOffset border = new RectOffset();
-		public RectOffset overflow = new RectOffset();
 		public GUIStyleState normal = new GUIStyleState();
-		public GUIStyleState hover = new GUIStyleState();
-		public GUIStyleState active = new GUIStyleState();
-		public GUIStyleState focused = new GUIStyleState();
-		public GUIStyleState onNormal = new GUIStyleState();
-		public GUIStyleState onHover = new GUIStyleState();
-		public GUIStyleState onActive = new GUIStyleState();
-		public GUIStyleState onFocused = new GUIStyleState();
-
-		public static GUIStyle none { get { return new GUIStyle(); } }
 
 		public GUIStyle() { }
 
 		public GUIStyle(GUIStyle other)
 		{
 			name = other.name;
-			font = other.font;
 			fontSize = other.fontSize;
-			fontStyle = other.fontStyle;
 			alignment = other.alignment;
 			wordWrap = other.wordWrap;
-			richText = other.richText;
-			clipping = other.clipping;
 			contentOffset = other.contentOffset;
-			fixedWidth = other.fixedWidth;
-			fixedHeight = other.fixedHeight;
-			stretchWidth = other.stretchWidth;
-			stretchHeight = other.stretchHeight;
-			padding = Copy(other.padding);
-			margin = Copy(other.margin);
-			border = Copy(other.border);
-			overflow = Copy(other.overflow);
-			normal = other.normal.Clone();
-			hover = other.hover.Clone();
-			active = other.active.Clone();
-			focused = other.focused.Clone();
-			onNormal = other.onNormal.Clone();
-			onHover = other.onHover.Clone();
-			onActive = other.onActive.Clone();
-			onFocused = other.onFocused.Clone();
+			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
 		}
-
-		static RectOffset Copy(RectOffset o)
-		{
-			return new RectOffset(o.left, o.right, o.top, o.bottom);
-		}
-
-		// A named style of the current skin.
-		public static implicit operator GUIStyle(string str)
-		{
-			return GUI.skin.GetStyle(str);
-		}
-
-		int DrawFontSize
-		{
-			get
-			{
-				if (fontSize > 0) return fontSize;
-				if (font != null && font.fontSize > 0) return font.fontSize;
-				return DefaultFontSize;
-			}
-		}
-
-		public float lineHeight { get { return Mathf.Ceil(DrawFontSize * 1.25f); } }
 
 		// Half the font size for a narrow character, the whole size for a wide one (CJK and the
-		// like); one line height for each line; plus the padding. Fixed sizes win.
+		// like); a line height of 1.25 font sizes for each line.
 		public Vector2 CalcSize(GUIContent content)
 		{
-			string text = content == null ? string.Empty : content.text ?? string.Empty;
-			int size = DrawFontSize;
+			int size = fontSize > 0 ? fontSize : DefaultFontSize;
 			float widest = 0f, w = 0f;
 			int lines = 1;
-			foreach (char c in text)
+			foreach (char c in content.text)
 			{
 				if (c == '\n')
 				{
@@ -280,14 +160,7 @@ namespace UnityEngine
 				w += c >= 0x2E80 ? size : size * 0.5f;
 				if (w > widest) widest = w;
 			}
-			float width = fixedWidth > 0 ? fixedWidth : Mathf.Ceil(widest) + padding.horizontal;
-			float height = fixedHeight > 0 ? fixedHeight : lines * lineHeight + padding.vertical;
-			return new Vector2(width, height);
-		}
-
-		public float CalcHeight(GUIContent content, float width)
-		{
-			return CalcSize(content).y;
+			return new Vector2(Mathf.Ceil(widest), lines * Mathf.Ceil(size * 1.25f));
 		}
 	}
 
@@ -308,28 +181,13 @@ namespace UnityEngine
 			name = "GUISkin";
 		}
 
-		// A style of the skin by name; null when it has none.
-		public GUIStyle FindStyle(string styleName)
+		// The custom style of that name, else a plain one (with the engine's warning).
+		public GUIStyle GetStyle(string styleName)
 		{
-			foreach (GUIStyle s in new[] { box, label, textField, textArea, button, toggle, window })
+			foreach (GUIStyle s in customStyles)
 			{
 				if (s != null && string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase)) return s;
 			}
-			if (customStyles != null)
-			{
-				foreach (GUIStyle s in customStyles)
-				{
-					if (s != null && string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase)) return s;
-				}
-			}
-			return null;
-		}
-
-		// The named style, else a plain one (with a warning, as the engine gives).
-		public GUIStyle GetStyle(string styleName)
-		{
-			GUIStyle s = FindStyle(styleName);
-			if (s != null) return s;
 			Debug.LogWarning("Unable to find style '" + styleName + "' in skin '" + name + "'");
 			return new GUIStyle();
 		}

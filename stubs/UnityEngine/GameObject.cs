@@ -330,35 +330,6 @@ namespace UnityEngine
 			return (T)(object)GetComponentInParent(typeof(T));
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			GetComponentsInParent(includeInactive, list);
-			return list.ToArray();
-		}
-
-		public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-				foreach (Component c in t.m_GameObject.m_Components)
-				{
-					if (c is T) results.Add((T)(object)c);
-				}
-			}
-		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Scene.s_Objects)
-			{
-				if (go.name == name && go.activeInHierarchy) return go;
-			}
-			return null;
-		}
-
 		//---------------- lifetime
 
 		internal override void DestroyNow()
@@ -375,11 +346,11 @@ namespace UnityEngine
 				MonoBehaviour b = c as MonoBehaviour;
 				if (b != null) b.Destroyed();
 			}
+			m_Transform.Detach();
 			foreach (Component c in m_Components)
 			{
 				c.m_Destroyed = true;
 			}
-			m_Transform.Detach();
 			m_Components.Clear();
 			Scene.s_Objects.Remove(this);
 			m_Destroyed = true;
@@ -456,27 +427,18 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
-		static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
+		static readonly List<Object> s_DestroyQueue = new List<Object>();
 		static readonly Dictionary<string, Type> s_TypesByName = new Dictionary<string, Type>();
 
-		internal static void QueueDestroy(Object obj, float time)
+		internal static void QueueDestroy(Object obj)
 		{
-			s_DestroyQueue.Add(new KeyValuePair<Object, float>(obj, time));
+			s_DestroyQueue.Add(obj);
 		}
 
 		internal static void FlushDestroyed()
 		{
-			if (s_DestroyQueue.Count == 0) return;
-			var due = new List<Object>();
-			for (int i = 0; i < s_DestroyQueue.Count; )
-			{
-				if (s_DestroyQueue[i].Value <= Time.time)
-				{
-					due.Add(s_DestroyQueue[i].Key);
-					s_DestroyQueue.RemoveAt(i);
-				}
-				else i++;
-			}
+			Object[] due = s_DestroyQueue.ToArray();
+			s_DestroyQueue.Clear();
 			foreach (Object o in due)
 			{
 				if (!o.m_Destroyed) o.DestroyNow();

@@ -51,29 +51,10 @@ namespace UnityEngine
 		{
 			for (int i = 0; i < s_LayerNames.Length; i++)
 			{
-				if (s_LayerNames[i] != null && s_LayerNames[i] == layerName)
+				if (s_LayerNames[i] == layerName)
 					return i;
 			}
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer >= 0 && layer < s_LayerNames.Length && s_LayerNames[layer] != null)
-				return s_LayerNames[layer];
-			return string.Empty;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-					mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 

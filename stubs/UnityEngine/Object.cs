@@ -8,10 +8,7 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int s_NextId;
-
 		string m_Name = string.Empty;
-		readonly int m_InstanceID = ++s_NextId;
 		internal bool m_Destroyed;
 		internal bool m_DestroyPending;
 		internal bool m_DontDestroyOnLoad;
@@ -27,21 +24,20 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return m_InstanceID; }
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";
 		}
 
+		// The same object; equal to null once destroyed. (Two destroyed objects are not equal, so
+		// lists still find the one asked for.)
 		public override bool Equals(object other)
 		{
-			Object o = other as Object;
-			if (other != null && (object)o == null) return false;
-			return this == o;
+			if (other == null) return !IsAlive(this);
+			return ReferenceEquals(this, other);
 		}
 
-		public override int GetHashCode() { return m_InstanceID; }
+		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
 
 		static bool IsAlive(Object o)
 		{
@@ -60,25 +56,15 @@ namespace UnityEngine
 
 		public static implicit operator bool(Object exists) { return IsAlive(exists); }
 
-		// Destroyed at the end of the current frame (PlayerLoop.Step, after LateUpdate), or t seconds later.
+		// Destroyed at the end of the current frame (PlayerLoop.Step, after LateUpdate).
 		public static void Destroy(Object obj)
-		{
-			Destroy(obj, 0f);
-		}
-
-		public static void Destroy(Object obj, float t)
 		{
 			if (!IsAlive(obj) || obj.m_DestroyPending) return;
 			obj.m_DestroyPending = true;
-			Scene.QueueDestroy(obj, Time.time + Math.Max(0f, t));
+			Scene.QueueDestroy(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)
-		{
-			DestroyImmediate(obj, false);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
 			if (!IsAlive(obj)) return;
 			obj.DestroyNow();
@@ -102,23 +88,6 @@ namespace UnityEngine
 			return original.CloneObject(null);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object copy = Instantiate(original);
-			Transform t = copy is GameObject ? ((GameObject)copy).transform : copy is Component ? ((Component)copy).transform : null;
-			if (t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return copy;
-		}
-
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Instantiate((Object)original);
-		}
-
 		// A plain object (material, texture, ...) is copied field by field; GameObjects copy their tree.
 		internal virtual Object CloneObject(Dictionary<Object, Object> map)
 		{
@@ -131,8 +100,9 @@ namespace UnityEngine
 		static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
 		// The fields a copy takes: all those the engine's own types declare (they stand for native
-		// state) but listeners of its events, and for the project's types those the engine serializes (public or [SerializeField], not
-		// [NonSerialized], of a serializable type). The stand-in's own bookkeeping is never copied.
+		// state) but listeners of its events; of the project's types, those the engine serializes
+		// (public or [SerializeField], not [NonSerialized], of a serializable type). The stand-in's
+		// own bookkeeping in Object, Component, Behaviour, MonoBehaviour and Transform is not copied.
 		static FieldInfo[] GetCopyFields(Type type)
 		{
 			FieldInfo[] arr;

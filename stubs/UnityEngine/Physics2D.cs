@@ -7,13 +7,11 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		Vector2 m_Offset;
-		bool m_IsTrigger;
 
 		/// <summary>
 		/// The shape's centre in the object's own space.
 		/// </summary>
 		public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
-		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
 		// Whether a point of the object's own space (x and y) is inside the shape.
 		internal virtual bool ContainsLocal(Vector2 local)
@@ -47,22 +45,27 @@ namespace UnityEngine
 		Vector2 m_Point;
 		Vector2 m_Normal;
 		float m_Distance;
-		float m_Fraction;
 		Collider2D m_Collider;
 
-		internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance, float fraction)
+		internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance)
 		{
 			m_Collider = collider;
 			m_Point = point;
 			m_Normal = normal;
 			m_Distance = distance;
-			m_Fraction = fraction;
 		}
 
-		public Vector2 point { get { return m_Point; } set { m_Point = value; } }
-		public Vector2 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
-		public float fraction { get { return m_Fraction; } set { m_Fraction = value; } }
+		public Vector2 point { get { return m_Point; } }
+
+		/// <summary>
+		/// Facing back along the ray in the x-y plane (zero for a ray straight along z).
+		/// </summary>
+		public Vector2 normal { get { return m_Normal; } }
+
+		/// <summary>
+		/// Along the ray from its origin.
+		/// </summary>
+		public float distance { get { return m_Distance; } }
 		public Collider2D collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
 
@@ -73,7 +76,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		public static RaycastHit2D[] GetRayIntersectionAll(Ray ray)
 		{
@@ -105,8 +107,7 @@ namespace UnityEngine
 				Vector3 p = ray.GetPoint(t);
 				if (!c.OverlapPoint(p))
 					continue;
-				float fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : t / distance;
-				hits.Add(new RaycastHit2D(c, p, new Vector2(-dir.x, -dir.y).normalized, t, fraction));
+				hits.Add(new RaycastHit2D(c, p, new Vector2(-dir.x, -dir.y).normalized, t));
 			}
 			// Stable, so equally distant colliders keep the scene's order.
 			var sorted = new List<RaycastHit2D>(hits.Count);

@@ -47,9 +47,10 @@ namespace UnityEngine
 				}
 				if (!s_FocusSent)
 				{
-					// The player's window has the focus from the first frame.
+					// The player starts focused and not paused, and says so in its first frame.
 					s_FocusSent = true;
 					Send(list, "OnApplicationFocus", true);
+					Send(list, "OnApplicationPause", false);
 				}
 				Send(list, "FixedUpdate");
 				Send(list, "Update");

@@ -18,22 +18,9 @@ namespace UnityEngine
 			m_Height = height;
 		}
 
-		public Rect(Rect source)
-			: this(source.m_XMin, source.m_YMin, source.m_Width, source.m_Height)
-		{
-		}
-
 		public static Rect MinMaxRect(float left, float top, float right, float bottom)
 		{
 			return new Rect(left, top, right - left, bottom - top);
-		}
-
-		public void Set(float left, float top, float width, float height)
-		{
-			m_XMin = left;
-			m_YMin = top;
-			m_Width = width;
-			m_Height = height;
 		}
 
 		public float x { get { return m_XMin; } set { m_XMin = value; } }
@@ -123,11 +110,6 @@ namespace UnityEngine
 			return Contains(new Vector2(point.x, point.y));
 		}
 
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
-
 		public static bool operator ==(Rect lhs, Rect rhs)
 		{
 			return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
@@ -172,22 +154,6 @@ namespace UnityEngine
 
 		public int horizontal { get { return left + right; } }
 		public int vertical { get { return top + bottom; } }
-
-		/// <summary>
-		/// The rect grown by the offsets.
-		/// </summary>
-		public Rect Add(Rect rect)
-		{
-			return new Rect(rect.x - left, rect.y - top, rect.width + horizontal, rect.height + vertical);
-		}
-
-		/// <summary>
-		/// The rect shrunk by the offsets.
-		/// </summary>
-		public Rect Remove(Rect rect)
-		{
-			return new Rect(rect.x + left, rect.y + top, rect.width - horizontal, rect.height - vertical);
-		}
 
 		public override string ToString()
 		{

@@ -59,8 +59,6 @@ namespace UnityEngine
 			get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); }
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect { get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; } }
 
 		/// <summary>
@@ -83,30 +81,6 @@ namespace UnityEngine
 				return first;
 			}
 		}
-
-		/// <summary>
-		/// The enabled cameras on active objects, in the order they draw (by depth).
-		/// </summary>
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = SceneComponents.All<Camera>();
-				list.RemoveAll(c => !c.isActiveAndEnabled);
-				// Stable: cameras of the same depth keep the scene's order.
-				var sorted = new List<Camera>(list.Count);
-				foreach (Camera c in list)
-				{
-					int i = sorted.Count;
-					while (i > 0 && sorted[i - 1].m_Depth > c.m_Depth)
-						i--;
-					sorted.Insert(i, c);
-				}
-				return sorted.ToArray();
-			}
-		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		// Half the view's width and height at distance 1 (perspective) or at any distance (orthographic).
 		Vector2 HalfExtents()
@@ -140,43 +114,6 @@ namespace UnityEngine
 			Vector3 dir = new Vector3(n.x * half.x, n.y * half.y, 1f);
 			return new Ray(t.position + rot * (dir * m_NearClipPlane), rot * dir);
 		}
-
-		/// <summary>
-		/// The screen point of a world position; z is its distance in front of the camera.
-		/// </summary>
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Transform t = transform;
-			Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
-			Vector2 half = HalfExtents();
-			if (!m_Orthographic)
-				half *= local.z;
-			Rect r = pixelRect;
-			float x = half.x != 0f ? local.x / half.x : 0f;
-			float y = half.y != 0f ? local.y / half.y : 0f;
-			return new Vector3(r.x + (x + 1f) * 0.5f * r.width, r.y + (y + 1f) * 0.5f * r.height, local.z);
-		}
-
-		/// <summary>
-		/// The world position at a screen point, position.z in front of the camera.
-		/// </summary>
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			Transform t = transform;
-			Vector2 n = ScreenToNormalized(position);
-			Vector2 half = HalfExtents();
-			if (!m_Orthographic)
-				half *= position.z;
-			return t.position + t.rotation * new Vector3(n.x * half.x, n.y * half.y, position.z);
-		}
-	}
-
-	/// <summary>
-	/// A component that may stop raycasts at a screen point.
-	/// </summary>
-	public interface ICanvasRaycastFilter
-	{
-		bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
 	}
 
 	public sealed class Canvas : Behaviour
@@ -195,28 +132,17 @@ namespace UnityEngine
 				handler();
 		}
 
-		public static void ForceUpdateCanvases()
-		{
-			SendWillRenderCanvases();
-		}
-
 		RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
 		Camera m_WorldCamera;
 		float m_PlaneDistance = 100f;
 		bool m_PixelPerfect;
 		float m_ScaleFactor = 1f;
-		float m_ReferencePixelsPerUnit = 100f;
-		int m_SortingOrder;
-		string m_SortingLayerName = "Default";
 
 		public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
 		public Camera worldCamera { get { return m_WorldCamera; } set { m_WorldCamera = value; } }
 		public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
 		public bool pixelPerfect { get { return m_PixelPerfect; } set { m_PixelPerfect = value; } }
 		public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
-		public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
-		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
 
 		/// <summary>
 		/// True when no object above this one has a Canvas.
@@ -250,7 +176,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class CanvasGroup : Component, ICanvasRaycastFilter
+	public sealed class CanvasGroup : Component
 	{
 		float m_Alpha = 1f;
 		bool m_Interactable = true;
@@ -261,11 +187,6 @@ namespace UnityEngine
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
 		public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
-
-		public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
-		{
-			return m_BlocksRaycasts;
-		}
 	}
 
 	/// <summary>
@@ -278,25 +199,16 @@ namespace UnityEngine
 		Material m_Material;
 		Texture m_Texture;
 		Color m_Color = Color.white;
-		bool m_IsMask;
-
-		public bool isMask { get { return m_IsMask; } set { m_IsMask = value; } }
 
 		public void SetVertices(List<UIVertex> vertices)
 		{
-			SetVertices(vertices, vertices.Count);
+			m_Vertices.Clear();
+			m_Vertices.AddRange(vertices);
 		}
 
 		/// <summary>
 		/// Keeps the first size vertices, four to a quad.
 		/// </summary>
-		public void SetVertices(List<UIVertex> vertices, int size)
-		{
-			m_Vertices.Clear();
-			for (int i = 0; i < size; i++)
-				m_Vertices.Add(vertices[i]);
-		}
-
 		public void SetVertices(UIVertex[] vertices, int size)
 		{
 			m_Vertices.Clear();
@@ -359,7 +271,7 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-		static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
+		static readonly Dictionary<string, float> s_Globals = new Dictionary<string, float>();
 
 		Shader()
 		{
@@ -381,41 +293,17 @@ namespace UnityEngine
 		}
 
 		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
-		public static void SetGlobalColor(string propertyName, Color color) { s_Globals[propertyName] = color; }
-		public static void SetGlobalVector(string propertyName, Vector4 vec) { s_Globals[propertyName] = vec; }
-		public static void SetGlobalTexture(string propertyName, Texture tex) { s_Globals[propertyName] = tex; }
 
 		public static float GetGlobalFloat(string propertyName)
 		{
-			object v;
-			return s_Globals.TryGetValue(propertyName, out v) && v is float ? (float)v : 0f;
-		}
-
-		public static Color GetGlobalColor(string propertyName)
-		{
-			object v;
-			return s_Globals.TryGetValue(propertyName, out v) && v is Color ? (Color)v : Color.clear;
-		}
-
-		public static Vector4 GetGlobalVector(string propertyName)
-		{
-			object v;
-			return s_Globals.TryGetValue(propertyName, out v) && v is Vector4 ? (Vector4)v : Vector4.zero;
-		}
-
-		// The UI shaders without "-NS" (no stencil) at the end of their names take a stencil.
-		internal bool HasStencil
-		{
-			get { return name.StartsWith("UI/", StringComparison.Ordinal) && !name.EndsWith("-NS", StringComparison.Ordinal); }
+			float v;
+			return s_Globals.TryGetValue(propertyName, out v) ? v : 0f;
 		}
 	}
 
 	public class Material : Object
 	{
-		static readonly string[] s_StencilProperties = { "_Stencil", "_StencilComp", "_StencilOp", "_StencilReadMask", "_StencilWriteMask", "_ColorMask" };
-
 		Shader m_Shader;
-		int m_RenderQueue = -1;
 		readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>();
 
 		public Material(Shader shader)
@@ -429,7 +317,6 @@ namespace UnityEngine
 		public Material(Material source)
 		{
 			m_Shader = source.m_Shader;
-			m_RenderQueue = source.m_RenderQueue;
 			foreach (KeyValuePair<string, object> p in source.m_Properties)
 				m_Properties[p.Key] = p.Value;
 			name = source.name;
@@ -448,22 +335,6 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-		/// <summary>
-		/// The draw queue; -1 until set, which means the shader's own.
-		/// </summary>
-		public int renderQueue { get { return m_RenderQueue; } set { m_RenderQueue = value; } }
-
-		/// <summary>
-		/// True for properties set on the material, the colour and main texture every UI shader has,
-		/// and the stencil properties of the UI shaders that take a stencil.
-		/// </summary>
-		public bool HasProperty(string propertyName)
-		{
-			if (m_Properties.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex")
-				return true;
-			return m_Shader != null && m_Shader.HasStencil && Array.IndexOf(s_StencilProperties, propertyName) >= 0;
-		}
-
 		T Get<T>(string propertyName, T defaultValue)
 		{
 			object v;
@@ -474,12 +345,8 @@ namespace UnityEngine
 
 		public void SetFloat(string propertyName, float value) { m_Properties[propertyName] = value; }
 		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-		public void SetInt(string propertyName, int value) { m_Properties[propertyName] = (float)value; }
-		public int GetInt(string propertyName) { return (int)Get(propertyName, 0f); }
 		public void SetColor(string propertyName, Color color) { m_Properties[propertyName] = color; }
 		public Color GetColor(string propertyName) { return Get(propertyName, propertyName == "_Color" ? Color.white : Color.clear); }
-		public void SetVector(string propertyName, Vector4 vector) { m_Properties[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
 		public void SetTexture(string propertyName, Texture texture) { m_Properties[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
 	}
@@ -500,10 +367,8 @@ namespace UnityEngine
 	public sealed class Texture2D : Texture
 	{
 		static Texture2D s_WhiteTexture;
-		static Texture2D s_BlackTexture;
 
 		TextureFormat m_Format;
-		bool m_MipMap;
 		Color32[] m_Pixels;
 
 		public Texture2D(int width, int height)
@@ -511,29 +376,16 @@ namespace UnityEngine
 		{
 		}
 
+		// One level is kept: nothing here reads mipmaps.
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			m_Width = width;
 			m_Height = height;
 			m_Format = format;
-			m_MipMap = mipmap;
 			m_Pixels = new Color32[width * height];
 		}
 
 		public TextureFormat format { get { return m_Format; } }
-
-		public int mipmapCount
-		{
-			get
-			{
-				if (!m_MipMap)
-					return 1;
-				int n = 1;
-				for (int s = Math.Max(m_Width, m_Height); s > 1; s >>= 1)
-					n++;
-				return n;
-			}
-		}
 
 		/// <summary>
 		/// A shared 4x4 texture of one colour.
@@ -543,30 +395,16 @@ namespace UnityEngine
 			get
 			{
 				if (s_WhiteTexture == null)
-					s_WhiteTexture = Filled("UnityWhite", Color.white);
+				{
+					var tex = new Texture2D(4, 4, TextureFormat.ARGB32, false);
+					tex.name = "UnityWhite";
+					tex.hideFlags = HideFlags.HideAndDontSave;
+					for (int i = 0; i < tex.m_Pixels.Length; i++)
+						tex.m_Pixels[i] = new Color32(255, 255, 255, 255);
+					s_WhiteTexture = tex;
+				}
 				return s_WhiteTexture;
 			}
-		}
-
-		public static Texture2D blackTexture
-		{
-			get
-			{
-				if (s_BlackTexture == null)
-					s_BlackTexture = Filled("UnityBlack", Color.black);
-				return s_BlackTexture;
-			}
-		}
-
-		static Texture2D Filled(string name, Color color)
-		{
-			var tex = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-			tex.name = name;
-			tex.hideFlags = HideFlags.HideAndDontSave;
-			Color32 c = color;
-			for (int i = 0; i < tex.m_Pixels.Length; i++)
-				tex.m_Pixels[i] = c;
-			return tex;
 		}
 
 		// Out-of-range coordinates wrap or clamp as the wrap mode says.
@@ -597,33 +435,6 @@ namespace UnityEngine
 			if (m_Pixels.Length == 0)
 				return Color.clear;
 			return m_Pixels[Index(x, y)];
-		}
-
-		/// <summary>
-		/// Row by row from the bottom left.
-		/// </summary>
-		public void SetPixels(Color[] colors)
-		{
-			for (int i = 0; i < m_Pixels.Length && i < colors.Length; i++)
-				m_Pixels[i] = colors[i];
-		}
-
-		public Color[] GetPixels()
-		{
-			var arr = new Color[m_Pixels.Length];
-			for (int i = 0; i < arr.Length; i++)
-				arr[i] = m_Pixels[i];
-			return arr;
-		}
-
-		public void SetPixels32(Color32[] colors)
-		{
-			Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
-		}
-
-		public Color32[] GetPixels32()
-		{
-			return (Color32[])m_Pixels.Clone();
 		}
 
 		// Pixels set are already what is read; there is no GPU copy to update.
@@ -672,8 +483,6 @@ namespace UnityEngine
 		/// Where the sprite's pixels sit in its texture; the whole rect, as sprites here are not packed.
 		/// </summary>
 		public Rect textureRect { get { return m_Rect; } }
-		public Vector2 textureRectOffset { get { return Vector2.zero; } }
-		public bool packed { get { return false; } }
 
 		/// <summary>
 		/// In pixels from the rect's bottom left.
@@ -707,11 +516,6 @@ namespace UnityEngine
 		/// </summary>
 		public bool dynamic { get { return true; } }
 
-		public bool HasCharacter(char c)
-		{
-			return true;
-		}
-
 		/// <summary>
 		/// The font's own material, its glyph texture as main texture.
 		/// </summary>
@@ -740,17 +544,11 @@ namespace UnityEngine
 		public int fontSize;
 		public float lineSpacing;
 		public bool richText;
-		public FontStyle fontStyle;
 		public TextAnchor textAnchor;
-		public bool resizeTextForBestFit;
-		public int resizeTextMinSize;
-		public int resizeTextMaxSize;
-		public bool updateBounds;
 		public VerticalWrapMode verticalOverflow;
 		public HorizontalWrapMode horizontalOverflow;
 		public Vector2 generationExtents;
 		public Vector2 pivot;
-		public bool generateOutOfBounds;
 	}
 
 	public struct UICharInfo
@@ -770,15 +568,14 @@ namespace UnityEngine
 	/// where the next character would go. Each quad runs top left, top right, bottom right, bottom
 	/// left. A character advances half the font size (a full one from U+2E80 on, the wide scripts);
 	/// white space, line breaks and rich text tags get quads of no width. Lines wrap at spaces when
-	/// the settings wrap and lie in the extents' box placed by the pivot, aligned by the anchor.
+	/// the settings wrap and lie in the extents' box placed by the pivot, aligned by the anchor;
+	/// lines below the box are kept (the text overflows).
 	/// </summary>
 	public sealed class TextGenerator
 	{
 		readonly List<UIVertex> m_Verts;
 		readonly List<UICharInfo> m_Characters = new List<UICharInfo>();
 		readonly List<UILineInfo> m_Lines = new List<UILineInfo>();
-		Rect m_Extents;
-		int m_FontSizeUsedForBestFit;
 
 		public TextGenerator()
 			: this(50)
@@ -795,24 +592,14 @@ namespace UnityEngine
 		public IList<UILineInfo> lines { get { return m_Lines; } }
 		public int vertexCount { get { return m_Verts.Count; } }
 		public int characterCount { get { return m_Characters.Count; } }
-		public int lineCount { get { return m_Lines.Count; } }
-
-		/// <summary>
-		/// The box around the glyphs generated.
-		/// </summary>
-		public Rect rectExtents { get { return m_Extents; } }
-		public int fontSizeUsedForBestFit { get { return m_FontSizeUsedForBestFit; } }
 
 		public UIVertex[] GetVerticesArray() { return m_Verts.ToArray(); }
-		public UICharInfo[] GetCharactersArray() { return m_Characters.ToArray(); }
-		public UILineInfo[] GetLinesArray() { return m_Lines.ToArray(); }
 
 		public void Invalidate()
 		{
 			m_Verts.Clear();
 			m_Characters.Clear();
 			m_Lines.Clear();
-			m_Extents = new Rect();
 		}
 
 		public bool Populate(string str, TextGenerationSettings settings)
@@ -823,9 +610,7 @@ namespace UnityEngine
 				Debug.LogError("TextGenerationSettings.font is null");
 				return false;
 			}
-			Layout layout = Fit(str ?? string.Empty, settings);
-			m_FontSizeUsedForBestFit = layout.size;
-			layout.Emit(settings, m_Verts, m_Characters, m_Lines, out m_Extents);
+			new Layout(str ?? string.Empty, settings).Emit(settings, m_Verts, m_Characters, m_Lines);
 			return true;
 		}
 
@@ -836,7 +621,7 @@ namespace UnityEngine
 		{
 			if (settings.font == null)
 				return 0f;
-			return Fit(str ?? string.Empty, settings).MaxWidth();
+			return new Layout(str ?? string.Empty, settings).MaxWidth();
 		}
 
 		/// <summary>
@@ -846,27 +631,7 @@ namespace UnityEngine
 		{
 			if (settings.font == null)
 				return 0f;
-			return Fit(str ?? string.Empty, settings).TotalHeight();
-		}
-
-		static int BaseSize(TextGenerationSettings settings)
-		{
-			return settings.fontSize > 0 ? settings.fontSize : settings.font.fontSize;
-		}
-
-		// Best fit: the largest size from the maximum down that fits the extents, else the minimum.
-		static Layout Fit(string str, TextGenerationSettings settings)
-		{
-			if (!settings.resizeTextForBestFit)
-				return new Layout(str, settings, BaseSize(settings));
-			Vector2 ext = settings.generationExtents;
-			for (int size = settings.resizeTextMaxSize; size > settings.resizeTextMinSize; size--)
-			{
-				var l = new Layout(str, settings, size);
-				if (l.TotalHeight() <= ext.y && l.MaxWidth() <= ext.x)
-					return l;
-			}
-			return new Layout(str, settings, Math.Max(1, settings.resizeTextMinSize));
+			return new Layout(str ?? string.Empty, settings).TotalHeight();
 		}
 
 		// One character placed: pen x before it, its line, quad width and glyph height, colour.
@@ -889,11 +654,10 @@ namespace UnityEngine
 			readonly List<int> m_LineStarts = new List<int>();
 			readonly float m_LineSpacing;
 			float m_EndX;
-			public readonly int size;
 
-			public Layout(string text, TextGenerationSettings settings, int size)
+			public Layout(string text, TextGenerationSettings settings)
 			{
-				this.size = size;
+				int size = settings.fontSize > 0 ? settings.fontSize : settings.font.fontSize;
 				m_Text = text;
 				m_LineSpacing = settings.lineSpacing > 0f ? settings.lineSpacing : 1f;
 				m_Glyphs = new Glyph[text.Length];
@@ -1086,7 +850,7 @@ namespace UnityEngine
 				return h;
 			}
 
-			public void Emit(TextGenerationSettings settings, List<UIVertex> verts, List<UICharInfo> chars, List<UILineInfo> lines, out Rect extents)
+			public void Emit(TextGenerationSettings settings, List<UIVertex> verts, List<UICharInfo> chars, List<UILineInfo> lines)
 			{
 				Vector2 ext = settings.generationExtents;
 				float boxLeft = -settings.pivot.x * ext.x;
@@ -1107,12 +871,6 @@ namespace UnityEngine
 					lines.Add(new UILineInfo { startCharIdx = m_LineStarts[l], height = (int)Math.Round(m_LineHeights[l]) });
 				}
 
-				// Lines below the box are cut when the settings truncate; their quads shrink to points.
-				bool truncate = settings.verticalOverflow == VerticalWrapMode.Truncate && ext.y > 0f;
-				float boxBottom = boxTop - ext.y;
-
-				bool any = false;
-				float xMin = 0f, xMax = 0f, yMin = 0f, yMax = 0f;
 				for (int i = 0; i <= m_Text.Length; i++)
 				{
 					Glyph g = i < m_Text.Length ? m_Glyphs[i] : new Glyph { x = m_EndX, line = count - 1, color = settings.color };
@@ -1121,8 +879,6 @@ namespace UnityEngine
 					float bottom = lt - m_LineHeights[g.line];
 					float gh = g.width > 0f ? g.size : 0f;
 					float w = g.width;
-					if (truncate && g.line > 0 && bottom < boxBottom - 0.001f)
-						w = gh = 0f;
 					float y1 = bottom;
 					float y0 = bottom + gh;
 					if (i == m_Text.Length)
@@ -1144,21 +900,7 @@ namespace UnityEngine
 					verts.Add(v);
 
 					chars.Add(new UICharInfo { cursorPos = new Vector2(x0, lt), charWidth = w > 0f ? g.advance : 0f });
-
-					if (w > 0f)
-					{
-						if (!any)
-						{
-							xMin = x0; xMax = x0 + w; yMin = y1; yMax = y0;
-							any = true;
-						}
-						xMin = Math.Min(xMin, x0);
-						xMax = Math.Max(xMax, x0 + w);
-						yMin = Math.Min(yMin, y1);
-						yMax = Math.Max(yMax, y0);
-					}
 				}
-				extents = any ? Rect.MinMaxRect(xMin, yMin, xMax, yMax) : new Rect(lineX[0], lineTop[0], 0f, 0f);
 			}
 		}
 	}
@@ -1174,60 +916,21 @@ namespace UnityEngine
 namespace UnityEngine.Sprites
 {
 	/// <summary>
-	/// Texture coordinates and sizes of a sprite, from its rect in its texture.
+	/// Texture coordinates of a sprite, from its rect in its texture.
 	/// </summary>
 	public static class DataUtility
 	{
-		static Vector4 UV(Sprite sprite, float left, float bottom, float right, float top)
+		/// <summary>
+		/// Left, bottom, right and top of the sprite in its texture, 0 to 1.
+		/// </summary>
+		public static Vector4 GetOuterUV(Sprite sprite)
 		{
 			Texture2D tex = sprite == null ? null : sprite.texture;
 			if (tex == null || tex.width == 0 || tex.height == 0)
 				return Vector4.zero;
 			Rect r = sprite.textureRect;
 			float w = tex.width, h = tex.height;
-			return new Vector4((r.xMin + left) / w, (r.yMin + bottom) / h, (r.xMax - right) / w, (r.yMax - top) / h);
-		}
-
-		/// <summary>
-		/// Left, bottom, right and top of the sprite in its texture, 0 to 1.
-		/// </summary>
-		public static Vector4 GetOuterUV(Sprite sprite)
-		{
-			return UV(sprite, 0f, 0f, 0f, 0f);
-		}
-
-		/// <summary>
-		/// The same inside the sprite's border.
-		/// </summary>
-		public static Vector4 GetInnerUV(Sprite sprite)
-		{
-			if (sprite == null)
-				return Vector4.zero;
-			Vector4 b = sprite.border;
-			return UV(sprite, b.x, b.y, b.z, b.w);
-		}
-
-		/// <summary>
-		/// The transparent margins cut from the sprite's rect, in pixels: left, bottom, right, top.
-		/// </summary>
-		public static Vector4 GetPadding(Sprite sprite)
-		{
-			if (sprite == null)
-				return Vector4.zero;
-			Rect r = sprite.rect, t = sprite.textureRect;
-			Vector2 o = sprite.textureRectOffset;
-			return new Vector4(o.x, o.y, r.width - t.width - o.x, r.height - t.height - o.y);
-		}
-
-		/// <summary>
-		/// The smallest size that shows the whole border.
-		/// </summary>
-		public static Vector2 GetMinSize(Sprite sprite)
-		{
-			if (sprite == null)
-				return Vector2.zero;
-			Vector4 b = sprite.border;
-			return new Vector2(b.x + b.z, b.y + b.w);
+			return new Vector4(r.xMin / w, r.yMin / h, r.xMax / w, r.yMax / h);
 		}
 	}
 }

@@ -113,6 +113,9 @@ namespace UnityEngine
 			m_Bytes = bytes;
 		}
 
+		// As later engines give it, for text the host serves.
+		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
+
 		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
 
 		// UTF-8, a byte order mark left out.

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return (float)(s_Watch.Elapsed.TotalSeconds + s_RealOffset); } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static float fixedDeltaTime { get { return s_DeltaTime; } }
 
 		public static float timeScale
 		{
@@ -61,7 +60,6 @@ namespace UnityEngine
 
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool runInBackground { get; set; }
 
 		public static RuntimePlatform platform
 		{
@@ -87,9 +85,6 @@ namespace UnityEngine
 				return path;
 			}
 		}
-
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
 		public static int targetFrameRate
 		{
@@ -119,7 +114,6 @@ namespace UnityEngine
 		{
 			s_TargetFrameRate = -1;
 			s_LogCallback = null;
-			runInBackground = false;
 		}
 	}
 
@@ -127,7 +121,6 @@ namespace UnityEngine
 	{
 		public static int width { get { return 1280; } }
 		public static int height { get { return 720; } }
-		public static float dpi { get { return 96f; } }
 		public static int sleepTimeout { get; set; }
 	}
 
@@ -137,18 +130,13 @@ namespace UnityEngine
 		[ThreadStatic] static bool s_InCallback;
 
 		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 
 		public static void LogException(Exception exception)
 		{
 			Send(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.ToString(), exception.StackTrace ?? string.Empty);
 		}
-
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
 		static void Write(LogType type, object message)
 		{
@@ -191,9 +179,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -207,11 +192,7 @@ namespace UnityEngine
 
 		// Bottom-left origin, as the engine gives it.
 		public static Vector3 mousePosition { get { return new Vector3(s_Mouse.x, Screen.height - s_Mouse.y, 0f); } }
-		public static bool mousePresent { get { return true; } }
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 		public static int touchCount { get { return 0; } }
-		public static bool touchSupported { get { return false; } }
-		public static bool multiTouchEnabled { get; set; }
 
 		public static Touch GetTouch(int index)
 		{
@@ -222,16 +203,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_DownFrame == Time.frameCount; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_UpFrame == Time.frameCount; }
 
-		public static bool GetButton(string buttonName) { return false; }
+		// No keyboard or pad: a button is never pressed.
 		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetButtonUp(string buttonName) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
-		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(string name) { return false; }
-		public static bool anyKey { get { return s_Held; } }
-		public static bool anyKeyDown { get { return GetMouseButtonDown(0); } }
 
 		// GUI coordinates (top-left origin), as PlayerLoop takes them.
 		internal static Vector2 guiMousePosition { get { return s_Mouse; } }

@@ -26,16 +26,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while (t.m_Parent != null) t = t.m_Parent;
-				return t;
-			}
-		}
-
 		public int childCount { get { return m_Children.Count; } }
 
 		public Transform GetChild(int index)
@@ -92,10 +82,6 @@ namespace UnityEngine
 			list.Remove(this);
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
 		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public IEnumerator GetEnumerator()
 		{
@@ -181,8 +167,18 @@ namespace UnityEngine
 
 		//---------------- placement
 
-		// A screen-space root canvas is placed by the engine: its rect is the screen, 1:1 in world units.
+		// A screen-space root canvas is placed by the engine: its rect is the screen (divided by the
+		// canvas's scaleFactor), and world units are screen pixels.
 		internal virtual bool IsScreenCanvas { get { return false; } }
+
+		internal float CanvasScale
+		{
+			get
+			{
+				Canvas c = m_GameObject.GetComponent<Canvas>();
+				return c == null || c.scaleFactor <= 0f ? 1f : c.scaleFactor;
+			}
+		}
 
 		internal virtual Vector3 GetLocalPosition() { return m_LocalPosition; }
 		internal virtual void SetLocalPosition(Vector3 value) { m_LocalPosition = value; }
@@ -234,20 +230,15 @@ namespace UnityEngine
 			set
 			{
 				m_LocalRotation = Quaternion.Euler(value);
-				m_EulerHint = value;
+				// read back in 0..360, as the engine gives it
+				m_EulerHint = new Vector3(Mathf.Repeat(value.x, 360f), Mathf.Repeat(value.y, 360f), Mathf.Repeat(value.z, 360f));
 				m_HasEulerHint = true;
 			}
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 localScale
 		{
-			get { return m_LocalScale; }
+			get { return IsScreenCanvas ? Vector3.one * CanvasScale : m_LocalScale; }
 			set { m_LocalScale = value; }
 		}
 
@@ -256,32 +247,18 @@ namespace UnityEngine
 			get
 			{
 				Vector3 s = Vector3.one;
-				for (Transform t = this; t != null && !t.IsScreenCanvas; t = t.m_Parent) s = Vector3.Scale(s, t.m_LocalScale);
+				for (Transform t = this; t != null; t = t.m_Parent)
+				{
+					if (t.IsScreenCanvas) return s * t.CanvasScale;
+					s = Vector3.Scale(s, t.m_LocalScale);
+				}
 				return s;
 			}
 		}
 
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-
-		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
-		{
-			Rotate(Quaternion.Euler(eulerAngles), relativeTo);
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-		}
-
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
 		{
-			Rotate(Quaternion.AngleAxis(angle, axis), relativeTo);
-		}
-
-		void Rotate(Quaternion q, Space relativeTo)
-		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
 			else rotation = q * rotation;
 		}
@@ -291,7 +268,7 @@ namespace UnityEngine
 		{
 			for (Transform t = this; t != null; t = t.m_Parent)
 			{
-				if (t.IsScreenCanvas) return p + t.GetLocalPosition();
+				if (t.IsScreenCanvas) return p * t.CanvasScale + t.GetLocalPosition();
 				p = t.m_LocalRotation * Vector3.Scale(t.m_LocalScale, p) + t.GetLocalPosition();
 			}
 			return p;
@@ -309,21 +286,15 @@ namespace UnityEngine
 			{
 				Transform t = chain[i];
 				p -= t.GetLocalPosition();
-				if (t.IsScreenCanvas) continue;
+				if (t.IsScreenCanvas)
+				{
+					p /= t.CanvasScale;
+					continue;
+				}
 				p = Quaternion.Inverse(t.m_LocalRotation) * p;
 				p = new Vector3(Div(p.x, t.m_LocalScale.x), Div(p.y, t.m_LocalScale.y), Div(p.z, t.m_LocalScale.z));
 			}
 			return p;
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 	}
 
@@ -417,7 +388,7 @@ namespace UnityEngine
 
 		public Vector2 sizeDelta
 		{
-			get { return IsScreenCanvas ? ScreenSize : m_SizeDelta; }
+			get { return IsScreenCanvas ? ScreenSize / CanvasScale : m_SizeDelta; }
 			set { m_SizeDelta = value; Changed(); }
 		}
 
@@ -425,12 +396,6 @@ namespace UnityEngine
 		{
 			get { return IsScreenCanvas ? Vector2.Scale(m_Pivot, ScreenSize) : m_AnchoredPosition; }
 			set { m_AnchoredPosition = value; }
-		}
-
-		public Vector3 anchoredPosition3D
-		{
-			get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, m_LocalPosition.z); }
-			set { m_AnchoredPosition = new Vector2(value.x, value.y); m_LocalPosition.z = value.z; }
 		}
 
 		public Vector2 offsetMin
@@ -515,22 +480,6 @@ namespace UnityEngine
 			Changed();
 		}
 
-		public void GetLocalCorners(Vector3[] fourCornersArray)
-		{
-			Rect r = rect;
-			fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-			fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-			fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-			fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-		}
-
-		// Bottom-left, top-left, top-right, bottom-right, in world space (screen pixels under a screen canvas).
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			GetLocalCorners(fourCornersArray);
-			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-		}
-
 		void Changed()
 		{
 			CheckDimensions(this);
@@ -571,18 +520,10 @@ namespace UnityEngine
 	public static class RectTransformUtility
 	{
 		// Screen points are world points under a screen canvas, so the camera is not needed.
-		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-		{
-			Vector3 p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
-			localPoint = new Vector2(p.x, p.y);
-			return true;
-		}
-
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
-			Vector2 p;
-			ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out p);
-			return rect.rect.Contains(p);
+			Vector3 p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+			return rect.rect.Contains(new Vector2(p.x, p.y));
 		}
 	}
 }

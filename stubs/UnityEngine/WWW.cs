@@ -1,8 +1,6 @@
 // Stand-in for the Unity 4.6 engine: WWW, a real HTTP request run on a worker thread.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -19,15 +17,12 @@ namespace UnityEngine
 		volatile bool m_IsDone;
 		string m_Error;
 		byte[] m_Bytes = new byte[0];
-		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
 
 		public string url { get; private set; }
 
 		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
 
 		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
-
-		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDictionary(headers)) { }
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -36,25 +31,10 @@ namespace UnityEngine
 			System.Threading.Tasks.Task.Run(() => Run(url, postData, copy));
 		}
 
-		static Dictionary<string, string> ToDictionary(Hashtable headers)
-		{
-			var d = new Dictionary<string, string>();
-			if (headers != null)
-			{
-				foreach (DictionaryEntry e in headers) d[e.Key.ToString()] = e.Value == null ? string.Empty : e.Value.ToString();
-			}
-			return d;
-		}
-
 		void Run(string address, byte[] postData, Dictionary<string, string> headers)
 		{
 			try
 			{
-				if (address.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
-				{
-					m_Bytes = File.ReadAllBytes(new Uri(address).LocalPath);
-					return;
-				}
 				using (var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, address))
 				{
 					if (postData != null)
@@ -74,11 +54,6 @@ namespace UnityEngine
 					using (HttpResponseMessage response = s_Client.SendAsync(request, m_Cancel.Token).GetAwaiter().GetResult())
 					{
 						m_Bytes = response.Content.ReadAsByteArrayAsync(m_Cancel.Token).GetAwaiter().GetResult();
-						var rh = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-						rh["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-						foreach (var h in response.Headers) rh[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-						foreach (var h in response.Content.Headers) rh[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-						m_ResponseHeaders = rh;
 						if (!response.IsSuccessStatusCode) m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
 					}
 				}
@@ -110,10 +85,6 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 			}
 		}
-
-		public Dictionary<string, string> responseHeaders { get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(); } }
-
-		public float progress { get { return m_IsDone ? 1f : 0f; } }
 
 		public void Dispose()
 		{

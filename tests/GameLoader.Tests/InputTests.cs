@@ -15,7 +15,7 @@ public class InputTests
 
 	public InputTests()
 	{
-		PlayerLoop.Reset();
+		TestScene.Reset();
 		ToggleGroup.ClearSelectionHistory();
 		m_Es = new GameObject("events").AddComponent<EventSystem>();
 		m_Es.gameObject.AddComponent<StandaloneInputModule>();
@@ -86,6 +86,53 @@ public class InputTests
 		Broadcast(() => { Click(); Click(400, 400); });
 		Assert.Equal(clicks, n);
 		Assert.Equal(events, Events());
+	}
+
+	// The label over a button is what the ray hits; the press and the click go up to the button.
+	[Fact]
+	public void PressOnAChildGraphic_GoesToTheWidgetAboveIt()
+	{
+		var btn = Widget<Button>(NewCanvas(), "btn");
+		New(btn.gameObject, "label", 0, 0, 100, 40).AddComponent<Image>();
+		int n = 0;
+		btn.onClick.AddListener(() => n++);
+		var pressed = new List<string>();
+		System.Action<GameObject> h = go => pressed.Add(go.name);
+		PointerInputModule.OnPointerDownEvent += h;
+		try { Click(); Click(400, 400); }
+		finally { PointerInputModule.OnPointerDownEvent -= h; }
+		Assert.Equal(1, n);
+		Assert.Equal(new[] { "btn" }, pressed);
+	}
+
+	static string Tint(Component c)
+	{
+		Color x = c.GetComponent<CanvasRenderer>().GetColor();
+		return string.Format("{0:F2}/{1:F2}", x.r, x.a);
+	}
+
+	// Pressed while down, highlighted while hovered or selected, normal once left and deselected,
+	// disabled when not interactable; each fades over colors.fadeDuration.
+	[Fact]
+	public void ColorTint_FollowsThePointerAndInteractable()
+	{
+		var btn = Widget<Button>(NewCanvas(), "btn");
+		var seen = new List<string>();
+		PlayerLoop.MouseDown(150, 120);
+		PlayerLoop.Step(0.02f);
+		PlayerLoop.Step(0.2f);
+		seen.Add(Tint(btn));
+		PlayerLoop.MouseUp();
+		PlayerLoop.Step(0.02f);
+		PlayerLoop.Step(0.2f);
+		seen.Add(Tint(btn));
+		Click(400, 400);
+		PlayerLoop.Step(0.2f);
+		seen.Add(Tint(btn));
+		btn.interactable = false;
+		PlayerLoop.Step(0.2f);
+		seen.Add(Tint(btn));
+		Assert.Equal(new[] { "0.80/1.00", "0.95/1.00", "1.00/1.00", "0.80/0.50" }, seen);
 	}
 
 	[Fact]

@@ -91,7 +91,7 @@ public class LayoutTests
 		var canvas = NewCanvas();
 		var g = Add<VerticalLayoutGroup>(canvas, "col", 200, 300);
 		g.padding.left = g.padding.right = g.padding.top = g.padding.bottom = 10;
-		g.childAlignment = TextAnchor.MiddleCenter;
+		g.childAlignment = TextAnchor.LowerCenter;
 		var full = Child(g, 50, 20);
 		full.keepSide = KeepSide.FullSize;
 		var mid = Child(g, 60, 20);
@@ -100,10 +100,10 @@ public class LayoutTests
 		((RectTransform)free.transform).anchoredPosition = new Vector2(33, 0);
 		Frame();
 
-		Assert.Equal(new[] { 10f, 120f, 180f, 20f }, Place(full));
-		Assert.Equal(new[] { 70f, 140f, 60f, 20f }, Place(mid));
+		Assert.Equal(new[] { 10f, 230f, 180f, 20f }, Place(full));
+		Assert.Equal(new[] { 70f, 250f, 60f, 20f }, Place(mid));
 		Near(33 + 70, Place(free)[0]);
-		Near(160, Place(free)[1]);
+		Near(270, Place(free)[1]);
 	}
 
 	// The example in CalcAlongAxis and SetChildrenAlongAxis: padding 10, spacing 5, best sizes 30

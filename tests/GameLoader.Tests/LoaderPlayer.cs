@@ -68,7 +68,7 @@ namespace GameLoader.Tests
 
 		public void Start(Action<Config> setup = null)
 		{
-			PlayerLoop.Reset();
+			TestScene.Reset();
 			_log.GetStringBuilder().Clear();
 			Resources.Serve("config/world_config", new TextAsset(_world_config));
 			App.BigLoadingMessage = null;

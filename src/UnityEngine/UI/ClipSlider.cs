@@ -4,7 +4,6 @@
  * wholly outside collapses. HpBarBehaviour sets the span of each bar layer through SetValues.
  */
 using System;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {

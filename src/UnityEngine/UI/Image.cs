@@ -2,7 +2,6 @@
  * Draws a sprite over the whole rect, or a plain colored quad without one; its best size is the
  * sprite's size.
  */
-using System;
 using UnityEngine.Sprites;
 
 namespace UnityEngine.UI

@@ -1,8 +1,6 @@
 /*
  * Draws a texture over the whole rect through uvRect, the part of the texture shown.
  */
-using System;
-
 namespace UnityEngine.UI
 {
 	[AddComponentMenu("UI/Raw Image", 12)]
