@@ -154,7 +154,7 @@ namespace GameLoader.Tests
 		{
 			Console.SetError(_old_error);
 			Server.Stop();
-			PlayerLoop.Reset();
+			TestScene.Reset();
 			Directory.Delete(_dir, true);
 		}
 	}
