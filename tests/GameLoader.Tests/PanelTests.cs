@@ -198,6 +198,34 @@ public class PanelTests
 		Assert.Equal(RaycastType.Default, modal.GetComponent<Graphic>().raycastType);
 	}
 
+	class Simple : SimplePanel
+	{
+		public readonly List<string> calls = new List<string>();
+		public Simple() : base("panels/simple") { _depth = 50; }
+		protected override void OnInit() { calls.Add("init " + gameObject.name); }
+		protected override void OnShow() { calls.Add("show"); }
+		protected override void OnHide() { calls.Add("hide"); }
+		protected override void OnTerm() { calls.Add("term"); }
+	}
+
+	[Fact]
+	public void SimplePanel_ShowsItsPrefabInTheChainAndHideEndsIt()
+	{
+		Resources.Serve("panels/simple", new GameObject("simple", typeof(RectTransform)));
+		var p = new Simple();
+		p.Show();
+		PlayerLoop.Step(0.02f);
+		Assert.Equal(new[] { "init ui_simple", "show" }, p.calls);
+		Assert.Same(p, UIChain.PanelList.Single().panel);
+		Assert.Equal("ui_simple", UIChain.PanelList[0].rt.GetChild(0).name);
+
+		p.Hide();
+		PlayerLoop.Step(0.02f);
+		Assert.Equal(new[] { "init ui_simple", "show", "hide", "term" }, p.calls);
+		Assert.Empty(UIChain.PanelList);
+		Assert.False(p.IsShow);
+	}
+
 	[Fact]
 	public void EarthBehaviour_TurnsToMoveEarthsAnglesAndMovesTheCamera()
 	{
