@@ -12,10 +12,9 @@ namespace game_loader
 		public static void ShowOkCancel(string msg, Action on_ok)
 		{
 			Log.LogGameState("SimpleAlert0.ShowOkCancel, msg:{0}", msg);
+			// The skin's standard styles are already scaled (GUIUtils.ScaleSkin).
 			GUIStyle lab_style = new GUIStyle(App.skin.label);
-			GUIStyle btn_style = new GUIStyle(App.skin.button);
-			lab_style.fontSize = GUIScale.Scale(lab_style.fontSize);
-			btn_style.fontSize = GUIScale.Scale(btn_style.fontSize);
+			GUIStyle btn_style = App.skin.button;
 			lab_style.alignment = TextAnchor.MiddleCenter;
 
 			string ok_text = LocalLang.GetLang("btn_ok");

@@ -36,13 +36,9 @@ namespace UnityEngine
 		}
 
 		public string name { get { return m_Name; } }
-		public AnimationClip clip { get { return m_Clip; } }
 		public float length { get { return m_Clip == null ? 0f : m_Clip.length; } }
-		public float speed { get { Sync(); return m_Speed; } set { Sync(); m_Speed = value; } }
 
 		public bool enabled { get { Sync(); return m_Enabled; } }
-
-		public float time { get { Sync(); return m_Time; } set { Sync(); m_Time = value; } }
 
 		// Brings the time up to now.
 		void Sync()
@@ -126,17 +122,6 @@ namespace UnityEngine
 			m_States.RemoveAll(s => s.name == clipName);
 		}
 
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState s = this[name];
-			return s == null ? null : s.clip;
-		}
-
-		public bool Play()
-		{
-			return m_Clip != null && Play(m_Clip.name);
-		}
-
 		/// <summary>
 		/// Stops the other clips and starts this one from its beginning unless it is playing already.
 		/// False when there is no clip of that name.
@@ -155,36 +140,10 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void Stop()
-		{
-			foreach (AnimationState s in m_States)
-				s.Stop();
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
-				s.Stop();
-		}
-
 		public bool IsPlaying(string name)
 		{
 			AnimationState s = this[name];
 			return s != null && s.enabled;
-		}
-
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState s in m_States)
-				{
-					if (s.enabled)
-						return true;
-				}
-				return false;
-			}
 		}
 	}
 

@@ -22,19 +22,6 @@ namespace UnityEngine.Events
 				m_Calls.Add(call);
 		}
 
-		// Removes every call to the same method on the same target.
-		protected void RemoveCall(Delegate call)
-		{
-			if (call == null)
-				return;
-			m_Calls.RemoveAll(c => c.Method == call.Method && ReferenceEquals(c.Target, call.Target));
-		}
-
-		public void RemoveAllListeners()
-		{
-			m_Calls.Clear();
-		}
-
 		protected Delegate[] GetCalls()
 		{
 			return m_Calls.ToArray();
@@ -45,7 +32,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
 		public void Invoke()
 		{
@@ -57,9 +43,6 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-
 		public void Invoke(T0 arg0)
 		{
 			foreach (Delegate d in GetCalls())

@@ -14,10 +14,6 @@ namespace UnityEngine
 		static List<string> s_Items = new List<string>();
 
 		public static Color color = Color.white;
-		public static Color backgroundColor = Color.white;
-		public static Color contentColor = Color.white;
-		public static bool enabled = true;
-		public static int depth;
 
 		public static GUISkin skin
 		{
@@ -36,8 +32,7 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			s_Items = new List<string>();
-			color = backgroundColor = contentColor = Color.white;
-			enabled = true;
+			color = Color.white;
 		}
 
 		internal static List<string> EndFrame()
@@ -51,7 +46,6 @@ namespace UnityEngine
 			s_DefaultSkin = null;
 			s_Items = new List<string>();
 			BeginFrame();
-			depth = 0;
 		}
 
 		static string Num(float v)
@@ -73,7 +67,7 @@ namespace UnityEngine
 		// Released this frame where it was pressed, inside r.
 		static bool Hit(Rect r)
 		{
-			return enabled && Input.GetMouseButtonUp(0) && r.Contains(Input.guiMousePosition);
+			return Input.GetMouseButtonUp(0) && r.Contains(Input.guiMousePosition);
 		}
 
 		public static void Label(Rect position, string text) { Label(position, text, skin.label); }
@@ -108,7 +102,6 @@ namespace UnityEngine
 	public class GUIStyleState
 	{
 		public Color textColor = Color.black;
-		public Texture2D background;
 	}
 
 	public class GUIContent
@@ -139,7 +132,7 @@ namespace UnityEngine
 			alignment = other.alignment;
 			wordWrap = other.wordWrap;
 			contentOffset = other.contentOffset;
-			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
+			normal = new GUIStyleState { textColor = other.normal.textColor };
 		}
 
 		// Half the font size for a narrow character, the whole size for a wide one (CJK and the

@@ -39,8 +39,6 @@ namespace UnityEngine
 
 		public Transform transform { get { return m_Transform; } }
 
-		public GameObject gameObject { get { return this; } }
-
 		public Animation animation { get { return GetComponent<Animation>(); } }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
@@ -165,11 +163,7 @@ namespace UnityEngine
 				var list = new List<Type>();
 				foreach (RequireComponent a in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				{
-					foreach (FieldInfo f in typeof(RequireComponent).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-					{
-						Type t = f.FieldType == typeof(Type) ? (Type)f.GetValue(a) : null;
-						if (t != null && !list.Contains(t)) list.Add(t);
-					}
+					if (a.m_Type0 != null && !list.Contains(a.m_Type0)) list.Add(a.m_Type0);
 				}
 				req = list.ToArray();
 				s_Required[componentType] = req;
@@ -216,32 +210,6 @@ namespace UnityEngine
 			return (T)(object)GetComponent(typeof(T));
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-			{
-				if (c.GetType().Name == type) return c;
-			}
-			return null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			var list = new List<Component>();
-			foreach (Component c in m_Components)
-			{
-				if (type.IsInstanceOfType(c)) list.Add(c);
-			}
-			return list.ToArray();
-		}
-
-		public T[] GetComponents<T>()
-		{
-			var list = new List<T>();
-			GetComponents(list);
-			return list.ToArray();
-		}
-
 		public void GetComponents<T>(List<T> results)
 		{
 			results.Clear();
@@ -249,31 +217,6 @@ namespace UnityEngine
 			{
 				if (c is T) results.Add((T)(object)c);
 			}
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			if (!activeInHierarchy) return null;
-			Component c = GetComponent(type);
-			if (c != null) return c;
-			foreach (Transform child in m_Transform.m_Children)
-			{
-				c = child.m_GameObject.GetComponentInChildren(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-
-		public T GetComponentInChildren<T>()
-		{
-			return (T)(object)GetComponentInChildren(typeof(T));
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			var list = new List<Component>();
-			CollectInChildren(type, includeInactive, list);
-			return list.ToArray();
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -312,22 +255,6 @@ namespace UnityEngine
 			{
 				child.m_GameObject.CollectInChildren(type, includeInactive, list);
 			}
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!t.m_GameObject.activeInHierarchy) continue;
-				Component c = t.m_GameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return (T)(object)GetComponentInParent(typeof(T));
 		}
 
 		//---------------- lifetime

@@ -36,8 +36,6 @@ namespace UnityEngine
 
 		int m_Mask;
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
 		public static implicit operator LayerMask(int intVal)
@@ -64,20 +62,16 @@ namespace UnityEngine
 	public struct UIVertex
 	{
 		public Vector3 position;
-		public Vector3 normal;
 		public Color32 color;
 		public Vector2 uv0;
 		public Vector2 uv1;
-		public Vector4 tangent;
 
 		/// <summary>
-		/// A white vertex at the origin facing the viewer, the start of every generated vertex.
+		/// A white vertex at the origin, the start of every generated vertex.
 		/// </summary>
 		public static readonly UIVertex simpleVert = new UIVertex
 		{
 			position = Vector3.zero,
-			normal = Vector3.back,
-			tangent = new Vector4(1f, 0f, 0f, -1f),
 			color = new Color32(255, 255, 255, 255),
 			uv0 = Vector2.zero,
 			uv1 = Vector2.zero,
@@ -118,7 +112,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public enum LogType
@@ -128,32 +121,6 @@ namespace UnityEngine
 		Warning,
 		Log,
 		Exception,
-	}
-
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		OSXWebPlayer = 3,
-		OSXDashboardPlayer = 4,
-		WindowsWebPlayer = 5,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		PS3 = 9,
-		XBOX360 = 10,
-		Android = 11,
-		LinuxPlayer = 13,
-		WebGLPlayer = 17,
-		WP8Player = 20,
-	}
-
-	public enum FontStyle
-	{
-		Normal,
-		Bold,
-		Italic,
-		BoldAndItalic,
 	}
 
 	public enum HorizontalWrapMode
@@ -182,19 +149,6 @@ namespace UnityEngine
 		Color = 2,
 		Depth = 3,
 		Nothing = 4,
-	}
-
-	public enum FilterMode
-	{
-		Point,
-		Bilinear,
-		Trilinear,
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat,
-		Clamp,
 	}
 
 	public enum TextureFormat

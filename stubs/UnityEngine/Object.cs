@@ -11,7 +11,6 @@ namespace UnityEngine
 		string m_Name = string.Empty;
 		internal bool m_Destroyed;
 		internal bool m_DestroyPending;
-		internal bool m_DontDestroyOnLoad;
 
 		public string name
 		{
@@ -76,10 +75,9 @@ namespace UnityEngine
 			m_Destroyed = true;
 		}
 
+		// One scene is ever loaded here, so everything survives already.
 		public static void DontDestroyOnLoad(Object target)
 		{
-			// One scene is ever loaded here, so everything survives already; the mark is kept.
-			if (IsAlive(target)) target.m_DontDestroyOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original)

@@ -74,19 +74,6 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 1 << 2;
-		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-
-		public static RaycastHit2D[] GetRayIntersectionAll(Ray ray)
-		{
-			return GetRayIntersectionAll(ray, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance)
-		{
-			return GetRayIntersectionAll(ray, distance, DefaultRaycastLayers);
-		}
-
 		/// <summary>
 		/// The enabled colliders on active objects in layerMask that the ray meets within distance,
 		/// nearest first. A 2D collider lies in the plane of constant z through its object.

@@ -24,8 +24,6 @@ namespace UnityEngine
 			set { s_Output = value ?? Console.Out; }
 		}
 
-		public static bool IsQuitting { get { return s_QuitRequested; } }
-
 		// The lines of the last screen printed, without its header.
 		public static string ScreenText { get; private set; }
 

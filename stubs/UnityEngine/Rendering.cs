@@ -30,7 +30,6 @@ namespace UnityEngine
 	{
 		float m_Depth;
 		CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
-		Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		float m_NearClipPlane = 0.3f;
 		float m_FarClipPlane = 1000f;
 		bool m_Orthographic;
@@ -41,18 +40,11 @@ namespace UnityEngine
 
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
 		public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
-		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
 		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
 		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
-
-		/// <summary>
-		/// The part of the screen drawn to, 0 to 1 on each axis.
-		/// </summary>
-		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
 
 		public Rect pixelRect
 		{
@@ -149,20 +141,6 @@ namespace UnityEngine
 		/// </summary>
 		public bool isRootCanvas { get { return ParentCanvas() == null; } }
 
-		/// <summary>
-		/// The topmost Canvas of the objects above this one, or this one.
-		/// </summary>
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				for (Canvas c = ParentCanvas(); c != null; c = c.ParentCanvas())
-					root = c;
-				return root;
-			}
-		}
-
 		Canvas ParentCanvas()
 		{
 			Transform t = transform;
@@ -180,13 +158,9 @@ namespace UnityEngine
 	{
 		float m_Alpha = 1f;
 		bool m_Interactable = true;
-		bool m_BlocksRaycasts = true;
-		bool m_IgnoreParentGroups;
 
 		public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
-		public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
 	}
 
 	/// <summary>
@@ -293,12 +267,6 @@ namespace UnityEngine
 		}
 
 		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
-
-		public static float GetGlobalFloat(string propertyName)
-		{
-			float v;
-			return s_Globals.TryGetValue(propertyName, out v) ? v : 0f;
-		}
 	}
 
 	public class Material : Object
@@ -332,7 +300,6 @@ namespace UnityEngine
 
 		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
 		T Get<T>(string propertyName, T defaultValue)
@@ -343,10 +310,6 @@ namespace UnityEngine
 			return defaultValue;
 		}
 
-		public void SetFloat(string propertyName, float value) { m_Properties[propertyName] = value; }
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-		public void SetColor(string propertyName, Color color) { m_Properties[propertyName] = color; }
-		public Color GetColor(string propertyName) { return Get(propertyName, propertyName == "_Color" ? Color.white : Color.clear); }
 		public void SetTexture(string propertyName, Texture texture) { m_Properties[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
 	}
@@ -355,13 +318,9 @@ namespace UnityEngine
 	{
 		internal int m_Width;
 		internal int m_Height;
-		FilterMode m_FilterMode = FilterMode.Bilinear;
-		TextureWrapMode m_WrapMode = TextureWrapMode.Repeat;
 
 		public virtual int width { get { return m_Width; } }
 		public virtual int height { get { return m_Height; } }
-		public FilterMode filterMode { get { return m_FilterMode; } set { m_FilterMode = value; } }
-		public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 	}
 
 	public sealed class Texture2D : Texture
@@ -369,7 +328,6 @@ namespace UnityEngine
 		static Texture2D s_WhiteTexture;
 
 		TextureFormat m_Format;
-		Color32[] m_Pixels;
 
 		public Texture2D(int width, int height)
 			: this(width, height, TextureFormat.RGBA32, true)
@@ -382,7 +340,6 @@ namespace UnityEngine
 			m_Width = width;
 			m_Height = height;
 			m_Format = format;
-			m_Pixels = new Color32[width * height];
 		}
 
 		public TextureFormat format { get { return m_Format; } }
@@ -399,45 +356,17 @@ namespace UnityEngine
 					var tex = new Texture2D(4, 4, TextureFormat.ARGB32, false);
 					tex.name = "UnityWhite";
 					tex.hideFlags = HideFlags.HideAndDontSave;
-					for (int i = 0; i < tex.m_Pixels.Length; i++)
-						tex.m_Pixels[i] = new Color32(255, 255, 255, 255);
 					s_WhiteTexture = tex;
 				}
 				return s_WhiteTexture;
 			}
 		}
 
-		// Out-of-range coordinates wrap or clamp as the wrap mode says.
-		int Index(int x, int y)
-		{
-			if (wrapMode == TextureWrapMode.Repeat)
-			{
-				x = ((x % m_Width) + m_Width) % m_Width;
-				y = ((y % m_Height) + m_Height) % m_Height;
-			}
-			else
-			{
-				x = Mathf.Clamp(x, 0, m_Width - 1);
-				y = Mathf.Clamp(y, 0, m_Height - 1);
-			}
-			return y * m_Width + x;
-		}
-
+		// Nothing here reads pixels back, so they are not kept, and there is no GPU copy to update.
 		public void SetPixel(int x, int y, Color color)
 		{
-			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
-				return;
-			m_Pixels[y * m_Width + x] = color;
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Pixels.Length == 0)
-				return Color.clear;
-			return m_Pixels[Index(x, y)];
-		}
-
-		// Pixels set are already what is read; there is no GPU copy to update.
 		public void Apply()
 		{
 		}
@@ -453,26 +382,20 @@ namespace UnityEngine
 	{
 		Texture2D m_Texture;
 		Rect m_Rect;
-		Vector2 m_Pivot;
-		Vector4 m_Border;
-		float m_PixelsPerUnit = 100f;
 
 		Sprite()
 		{
 		}
 
 		/// <summary>
-		/// A sprite over rect of the texture (pixels from the bottom left); pivot is a fraction of
-		/// the rect, border the left, bottom, right and top sizes of the frame in pixels.
+		/// A sprite over rect of the texture (pixels from the bottom left). Its pivot, scale and
+		/// border are not kept: nothing here reads them.
 		/// </summary>
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default(Vector4))
 		{
 			var s = new Sprite();
 			s.m_Texture = texture;
 			s.m_Rect = rect;
-			s.m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-			s.m_PixelsPerUnit = pixelsPerUnit;
-			s.m_Border = border;
 			return s;
 		}
 
@@ -483,23 +406,12 @@ namespace UnityEngine
 		/// Where the sprite's pixels sit in its texture; the whole rect, as sprites here are not packed.
 		/// </summary>
 		public Rect textureRect { get { return m_Rect; } }
-
-		/// <summary>
-		/// In pixels from the rect's bottom left.
-		/// </summary>
-		public Vector2 pivot { get { return m_Pivot; } }
-		public Vector4 border { get { return m_Border; } }
-		public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
 	}
 
 	public sealed class Font : Object
 	{
 		int m_FontSize = 16;
 		Material m_Material;
-
-		public Font()
-		{
-		}
 
 		public Font(string name)
 		{
@@ -510,11 +422,6 @@ namespace UnityEngine
 		/// The size text takes when it asks for size 0.
 		/// </summary>
 		public int fontSize { get { return m_FontSize; } }
-
-		/// <summary>
-		/// Fonts here are made at run time and hold every character.
-		/// </summary>
-		public bool dynamic { get { return true; } }
 
 		/// <summary>
 		/// The font's own material, its glyph texture as main texture.
@@ -551,16 +458,9 @@ namespace UnityEngine
 		public Vector2 pivot;
 	}
 
-	public struct UICharInfo
-	{
-		public Vector2 cursorPos;
-		public float charWidth;
-	}
-
 	public struct UILineInfo
 	{
 		public int startCharIdx;
-		public int height;
 	}
 
 	/// <summary>
@@ -574,7 +474,6 @@ namespace UnityEngine
 	public sealed class TextGenerator
 	{
 		readonly List<UIVertex> m_Verts;
-		readonly List<UICharInfo> m_Characters = new List<UICharInfo>();
 		readonly List<UILineInfo> m_Lines = new List<UILineInfo>();
 
 		public TextGenerator()
@@ -587,18 +486,13 @@ namespace UnityEngine
 			m_Verts = new List<UIVertex>((initialCapacity + 1) * 4);
 		}
 
-		public IList<UIVertex> verts { get { return m_Verts; } }
-		public IList<UICharInfo> characters { get { return m_Characters; } }
 		public IList<UILineInfo> lines { get { return m_Lines; } }
-		public int vertexCount { get { return m_Verts.Count; } }
-		public int characterCount { get { return m_Characters.Count; } }
 
 		public UIVertex[] GetVerticesArray() { return m_Verts.ToArray(); }
 
 		public void Invalidate()
 		{
 			m_Verts.Clear();
-			m_Characters.Clear();
 			m_Lines.Clear();
 		}
 
@@ -610,7 +504,7 @@ namespace UnityEngine
 				Debug.LogError("TextGenerationSettings.font is null");
 				return false;
 			}
-			new Layout(str ?? string.Empty, settings).Emit(settings, m_Verts, m_Characters, m_Lines);
+			new Layout(str ?? string.Empty, settings).Emit(settings, m_Verts, m_Lines);
 			return true;
 		}
 
@@ -850,7 +744,7 @@ namespace UnityEngine
 				return h;
 			}
 
-			public void Emit(TextGenerationSettings settings, List<UIVertex> verts, List<UICharInfo> chars, List<UILineInfo> lines)
+			public void Emit(TextGenerationSettings settings, List<UIVertex> verts, List<UILineInfo> lines)
 			{
 				Vector2 ext = settings.generationExtents;
 				float boxLeft = -settings.pivot.x * ext.x;
@@ -868,7 +762,7 @@ namespace UnityEngine
 					lineX[l] = boxLeft + (ext.x - m_LineWidths[l]) * hAlign;
 					lineTop[l] = top;
 					top -= m_LineHeights[l];
-					lines.Add(new UILineInfo { startCharIdx = m_LineStarts[l], height = (int)Math.Round(m_LineHeights[l]) });
+					lines.Add(new UILineInfo { startCharIdx = m_LineStarts[l] });
 				}
 
 				for (int i = 0; i <= m_Text.Length; i++)
@@ -898,8 +792,6 @@ namespace UnityEngine
 					v.position = new Vector3(x0, y1, 0f);
 					v.uv0 = new Vector2(0f, 0f);
 					verts.Add(v);
-
-					chars.Add(new UICharInfo { cursorPos = new Vector2(x0, lt), charWidth = w > 0f ? g.advance : 0f });
 				}
 			}
 		}

@@ -26,11 +26,6 @@ namespace UnityEngine
 			return Load(path, typeof(Object));
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return (T)Load(path, typeof(T));
-		}
-
 		// A served object first, then Resources/<path>.<ext>: text and data files as TextAsset, PNG
 		// files as Texture2D; null when there is none of the type asked for.
 		public static Object Load(string path, Type systemTypeInstance)
@@ -103,11 +98,6 @@ namespace UnityEngine
 	{
 		readonly byte[] m_Bytes;
 
-		public TextAsset()
-		{
-			m_Bytes = new byte[0];
-		}
-
 		internal TextAsset(byte[] bytes)
 		{
 			m_Bytes = bytes;
@@ -116,16 +106,13 @@ namespace UnityEngine
 		// As later engines give it, for text the host serves.
 		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
 
-		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
+		public string text { get { return Decode(m_Bytes); } }
 
-		// UTF-8, a byte order mark left out.
-		public string text
+		// UTF-8, a byte order mark left out (WWW.text reads its bytes the same way).
+		internal static string Decode(byte[] b)
 		{
-			get
-			{
-				int skip = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF ? 3 : 0;
-				return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
-			}
+			int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+			return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 		}
 
 		public override string ToString()

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		static float s_Time, s_DeltaTime, s_UnscaledTime, s_UnscaledDeltaTime;
 		static int s_FrameCount;
-		static float s_TimeScale = 1f;
 		static readonly Stopwatch s_Watch = Stopwatch.StartNew();
 		// Added to the real clock so that frames stepped by a fixed time never run behind it.
 		static double s_RealOffset;
@@ -22,19 +21,13 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get { return (float)(s_Watch.Elapsed.TotalSeconds + s_RealOffset); } }
 		public static int frameCount { get { return s_FrameCount; } }
 
-		public static float timeScale
-		{
-			get { return s_TimeScale; }
-			set { s_TimeScale = Math.Max(0f, value); }
-		}
-
-		// A new frame: scaled time moves by dt times timeScale, the real clock by at least dt.
+		// A new frame: both times move by dt (the scale is always 1), the real clock by at least dt.
 		internal static void Advance(float dt, double realElapsed)
 		{
 			s_FrameCount++;
 			s_UnscaledDeltaTime = dt;
 			s_UnscaledTime += dt;
-			s_DeltaTime = dt * s_TimeScale;
+			s_DeltaTime = dt;
 			s_Time += s_DeltaTime;
 			if (dt > realElapsed) s_RealOffset += dt - realElapsed;
 		}
@@ -45,7 +38,6 @@ namespace UnityEngine
 		{
 			s_Time = s_DeltaTime = s_UnscaledTime = s_UnscaledDeltaTime = 0f;
 			s_FrameCount = 0;
-			s_TimeScale = 1f;
 			s_RealOffset = 0;
 			s_Watch.Restart();
 		}
@@ -60,16 +52,6 @@ namespace UnityEngine
 
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-
-		public static RuntimePlatform platform
-		{
-			get
-			{
-				if (OperatingSystem.IsWindows()) return RuntimePlatform.WindowsPlayer;
-				if (OperatingSystem.IsMacOS()) return RuntimePlatform.OSXPlayer;
-				return RuntimePlatform.LinuxPlayer;
-			}
-		}
 
 		// UNITY_PERSISTENT_DATA_PATH when set (read each time), else a folder in the user's data folder.
 		public static string persistentDataPath

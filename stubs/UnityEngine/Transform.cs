@@ -88,11 +88,6 @@ namespace UnityEngine
 			return m_Children.ToArray().GetEnumerator();
 		}
 
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
-		}
-
 		// Messages before and after to the moved tree, activation as the new parent gives it, and
 		// the rect of every RectTransform moved checked.
 		public void SetParent(Transform parent, bool worldPositionStays)
@@ -396,30 +391,6 @@ namespace UnityEngine
 		{
 			get { return IsScreenCanvas ? Vector2.Scale(m_Pivot, ScreenSize) : m_AnchoredPosition; }
 			set { m_AnchoredPosition = value; }
-		}
-
-		public Vector2 offsetMin
-		{
-			get { return anchoredPosition - Vector2.Scale(sizeDelta, m_Pivot); }
-			set
-			{
-				Vector2 d = value - offsetMin;
-				m_SizeDelta -= d;
-				m_AnchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot);
-				Changed();
-			}
-		}
-
-		public Vector2 offsetMax
-		{
-			get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - m_Pivot); }
-			set
-			{
-				Vector2 d = value - offsetMax;
-				m_SizeDelta += d;
-				m_AnchoredPosition += Vector2.Scale(d, m_Pivot);
-				Changed();
-			}
 		}
 
 		// Size: the anchors' share of the parent's rect plus sizeDelta; the pivot at the origin.

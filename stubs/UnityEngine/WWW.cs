@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 
 namespace UnityEngine
@@ -18,15 +17,8 @@ namespace UnityEngine
 		string m_Error;
 		byte[] m_Bytes = new byte[0];
 
-		public string url { get; private set; }
-
-		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
-
-		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
-
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
 			var copy = headers == null ? new Dictionary<string, string>() : new Dictionary<string, string>(headers);
 			System.Threading.Tasks.Task.Run(() => Run(url, postData, copy));
 		}
@@ -76,15 +68,7 @@ namespace UnityEngine
 
 		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
 
-		public string text
-		{
-			get
-			{
-				byte[] b = bytes;
-				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
-			}
-		}
+		public string text { get { return TextAsset.Decode(bytes); } }
 
 		public void Dispose()
 		{

@@ -25,7 +25,6 @@ namespace GameLoader.Tests
 
 		public LoaderPlayer(Func<string, string> edit_world_config = null)
 		{
-			PlayerLoop.Reset();
 			_dir = Path.Combine(Path.GetTempPath(), "loader-test-" + Guid.NewGuid().ToString("N"));
 			DataPath = Path.Combine(_dir, "data");
 			Directory.CreateDirectory(DataPath);

@@ -1,8 +1,8 @@
 /*
- * Event data passed to the handlers. BaseEventData belongs to an event system and can be marked
- * used by a handler; Reset clears that before the data is passed on again. PointerEventData is
- * one pointer (a mouse button or a touch): where it is, what it is over, and what it pressed. An
- * input module keeps one per pointer and fills it every frame.
+ * Event data passed to the handlers. BaseEventData belongs to an event system; a subclass's Reset
+ * clears what it carries before the data is passed on again. PointerEventData is one pointer (a
+ * mouse button or a touch): where it is, what it is over, and what it pressed. An input module
+ * keeps one per pointer and fills it every frame.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,7 +12,6 @@ namespace UnityEngine.EventSystems
 	public class BaseEventData
 	{
 		protected readonly EventSystem m_EventSystem;
-		private bool m_Used;
 
 		public BaseEventData(EventSystem eventSystem)
 		{
@@ -24,19 +23,8 @@ namespace UnityEngine.EventSystems
 			get { return m_EventSystem; }
 		}
 
-		public bool used
-		{
-			get { return m_Used; }
-		}
-
-		public void Use()
-		{
-			m_Used = true;
-		}
-
 		public virtual void Reset()
 		{
-			m_Used = false;
 		}
 	}
 

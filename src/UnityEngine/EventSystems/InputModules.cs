@@ -39,13 +39,12 @@ namespace UnityEngine.EventSystems
 		public abstract void Process();
 
 		/// <summary>
-		/// One instance, reset on each call.
+		/// One instance for every call.
 		/// </summary>
 		protected BaseEventData GetBaseEventData()
 		{
 			if (m_BaseEventData == null)
 				m_BaseEventData = new BaseEventData(eventSystem);
-			m_BaseEventData.Reset();
 			return m_BaseEventData;
 		}
 	}

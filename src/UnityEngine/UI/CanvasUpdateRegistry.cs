@@ -26,12 +26,10 @@ namespace UnityEngine.UI
 	{
 		static CanvasUpdateRegistry s_Instance;
 
-		bool _auto_update;
 		bool _performing_layout;
 
 		protected CanvasUpdateRegistry()
 		{
-			_auto_update = true;
 			Canvas.willRenderCanvases += PerformUpdate;
 		}
 
@@ -47,13 +45,10 @@ namespace UnityEngine.UI
 			}
 		}
 
+		// 再次调用无害: 移除未订阅的处理函数什么也不做
 		public void DisableAutoUpdate()
 		{
-			if (_auto_update)
-			{
-				_auto_update = false;
-				Canvas.willRenderCanvases -= PerformUpdate;
-			}
+			Canvas.willRenderCanvases -= PerformUpdate;
 		}
 
 		public void PerformUpdate()

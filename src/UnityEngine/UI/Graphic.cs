@@ -40,8 +40,6 @@ namespace UnityEngine.UI
 		[NonSerialized]
 		private CanvasRenderer m_CanvasRender;
 		[NonSerialized]
-		private Canvas m_Canvas;
-		[NonSerialized]
 		private int m_FadeId;
 
 		protected Graphic()
@@ -87,18 +85,6 @@ namespace UnityEngine.UI
 					m_CanvasRender = GetComponent<CanvasRenderer>();
 				}
 				return m_CanvasRender;
-			}
-		}
-
-		public Canvas canvas
-		{
-			get
-			{
-				if (m_Canvas == null)
-				{
-					m_Canvas = state.firstCanvas;
-				}
-				return m_Canvas;
 			}
 		}
 
@@ -166,10 +152,9 @@ namespace UnityEngine.UI
 			SetGraphicDirty();
 		}
 
-		// 父节点变化后, 所在的 Canvas 与 Mask 深度都要重新取
+		// 父节点变化后, Mask 深度要重新取, 材质可能跟着变
 		public void ClearCanvas()
 		{
-			m_Canvas = null;
 			SetVerticesDirty();
 		}
 

@@ -115,18 +115,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public TextAnchor alignment
-		{
-			get { return m_Alignment; }
-			set
-			{
-				if (SetPropertyUtility.SetStruct(ref m_Alignment, value))
-				{
-					SetVerticesDirty();
-				}
-			}
-		}
-
 		public string text
 		{
 			get { return m_Text; }
