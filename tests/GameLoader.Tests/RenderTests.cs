@@ -17,7 +17,8 @@ public class RenderTests
 		string Keep(Object o) { if (o == null) return null; m_Map[o.name] = o; return o.name; }
 		public string SpriteToId(Sprite sprite) { return Keep(sprite); }
 		public string TextureToId(Texture texture, bool flag) { return Keep(texture); }
-		public Sprite SpriteFromId(Component comp, string id) { return id == null ? null : (Sprite)m_Map[id]; }
+		public readonly HashSet<Component> asked = new HashSet<Component>();
+		public Sprite SpriteFromId(Component comp, string id) { asked.Add(comp); return id == null ? null : (Sprite)m_Map[id]; }
 		public Texture TextureFromId(Component comp, string id) { return id == null ? null : (Texture)m_Map[id]; }
 	}
 
@@ -392,25 +393,30 @@ public class RenderTests
 		Sprite a = Spr(tex, "p", 0, 8), b = Spr(tex, "q", 8, 8), c = Spr(tex, "r", 16, 8);
 		var store = new Store();
 
-		var ss = new SpriteState { pressedSprite = a, highlightedSprite = b, disabledSprite = c };
-		ss.SetComponent(canvas.transform);
-		ss.ClearResource(store);
-		Assert.Null(ss.pressedSprite);
-		ss.LoadResource(store);
-		Assert.Equal(new[] { a, b, c }, new[] { ss.pressedSprite, ss.highlightedSprite, ss.disabledSprite });
-
 		Image[] images;
 		var hp = NewBar(canvas, out images);
 		var num = Add<ArtNumber>(canvas, "num", 10, 10);
 		Set(num, "m_digit_list", new[] { a, b, c });
 		var border = Add<BorderEffect>(canvas, "border", 20, 20);
 		Set(border, "m_Texture", tex);
-		// The game swaps the assets of a hidden panel.
+		var button = Add<Button>(canvas, "button", 20, 20);
+		button.spriteState = new SpriteState { pressedSprite = a, highlightedSprite = b, disabledSprite = c };
+		// The game swaps the assets of a hidden panel, and loads them into a copy of it.
 		canvas.SetActive(false);
-		foreach (IResourceOwner o in new IResourceOwner[] { hp, num, border })
+		var owners = canvas.GetComponentsInChildren<IResourceOwner>(true);
+		Assert.Equal(new HashSet<IResourceOwner> { hp, num, border, button }, owners.ToHashSet());
+		foreach (IResourceOwner o in owners)
 			o.ClearResource(store);
 		Assert.Null(border.mainTexture);
-		foreach (IResourceOwner o in new IResourceOwner[] { hp, num, border })
+		Assert.Equal(new Sprite[3], new[] { button.spriteState.pressedSprite, button.spriteState.highlightedSprite, button.spriteState.disabledSprite });
+		var panel = (GameObject)Object.Instantiate(canvas);
+		var copy = panel.GetComponentsInChildren<Button>(true)[0];
+		foreach (IResourceOwner o in panel.GetComponentsInChildren<IResourceOwner>(true))
+			o.LoadResource(store);
+		Assert.Equal(new[] { a, b, c }, new[] { copy.spriteState.pressedSprite, copy.spriteState.highlightedSprite, copy.spriteState.disabledSprite });
+		Assert.Contains(copy, store.asked);
+		Assert.DoesNotContain(button, store.asked);
+		foreach (IResourceOwner o in owners)
 			o.LoadResource(store);
 		canvas.SetActive(true);
 		hp.SetValue(1, 1.5f);

@@ -4,6 +4,7 @@
  * its target graphic, the Graphic on the same object unless one is set: a tint from colors, or a
  * sprite from spriteState in place of the image's own, as transition says. On pointer up it
  * broadcasts "Up" (the click sound listens for it), and FireClick broadcasts "Click" to the panel.
+ * In a panel's resource pass it hands the saver and the loader on to its spriteState.
  */
 using System;
 using System.Collections;
@@ -65,7 +66,7 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour,
 		IPointerDownHandler, IPointerUpHandler,
 		IPointerEnterHandler, IPointerExitHandler,
-		ISelectHandler, IDeselectHandler
+		ISelectHandler, IDeselectHandler, IResourceOwner
 	{
 		public enum Transition
 		{
@@ -124,6 +125,18 @@ namespace UnityEngine.UI
 		{
 			get { return m_SpriteState; }
 			set { m_SpriteState = value; }
+		}
+
+		// Works on the stored field, not a copy, so the state sprites really go and come back.
+		public void ClearResource(IResourceSaver saver)
+		{
+			m_SpriteState.ClearResource(saver);
+		}
+
+		public void LoadResource(IResourceLoader loader)
+		{
+			m_SpriteState.SetComponent(this);
+			m_SpriteState.LoadResource(loader);
 		}
 
 		/// <summary>
