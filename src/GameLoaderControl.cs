@@ -640,6 +640,7 @@ public partial class GameLoaderControl
             url = url.Replace("//pl-moyu-", "//pl2-moyu-");
             if (old_url != url)
             {
+                loader.Dispose();
                 loader = new WWWLoader(url, null, null);
                 Log.LogInfo("  retry request url:{0}", url);
                 while (!loader.IsDone)
@@ -656,6 +657,7 @@ public partial class GameLoaderControl
             {
                 LoadPlatformError = "  获取平台信息失败.\n错误: " + loader.Error;
             }
+            loader.Dispose();
             yield break;
         }
 
@@ -1014,6 +1016,7 @@ public partial class GameLoaderControl
                     {
                         SetLoadingStatus("load www failed:" + rel_pathname);
                         AppLoader.ShowLoadError(StartGetPlatformInfo);
+                        www.Dispose();
                         yield break;
                     }
 
@@ -1187,6 +1190,7 @@ public partial class GameLoaderControl
             if (loader.HasError)
             {
                 LoadPlatformConfigError = "cant load config_str: " + loader.Error;
+                loader.Dispose();
                 yield break;
             }
 

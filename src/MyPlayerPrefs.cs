@@ -29,11 +29,11 @@ public static class MyPlayerPrefs
 	{
 		if (_modify)
 		{
-			_modify = false;
 			string s = TextParser.SaveIni(_dict);
 			try
 			{
 				File.WriteAllText(_pathname, s);
+				_modify = false;
 			}
 			catch (System.Exception)
 			{
@@ -45,6 +45,7 @@ public static class MyPlayerPrefs
 	public static void Remove(string key)
 	{
 		_dict.Remove(key);
+		_modify = true;
 	}
 
 	public static int GetInt(string key, int def_value)

@@ -274,6 +274,13 @@ namespace GameLoader.Tests
 				File.Delete(path);
 				MyPlayerPrefs.Save();
 				Assert.False(File.Exists(path));
+
+				// a removed key is written out too
+				MyPlayerPrefs.Remove("flag");
+				MyPlayerPrefs.Save();
+				MyPlayerPrefs.Load(path);
+				Assert.Equal("eu", MyPlayerPrefs.GetString("area_id", null));
+				Assert.False(MyPlayerPrefs.GetBoolean("flag", false));
 			}
 			finally
 			{
