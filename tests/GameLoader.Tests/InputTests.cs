@@ -145,7 +145,8 @@ public class InputTests
 		PlayerLoop.MouseDown(150, 120);
 		PlayerLoop.Step(0.02f);
 		PlayerLoop.Step(0.2f);
-		Assert.Equal(0.9f, btn.transform.localScale.x, 3);
+		// small1, the default style
+		Assert.Equal(0.8f, btn.transform.localScale.x, 3);
 		PlayerLoop.MouseUp();
 		PlayerLoop.Step(0.02f);
 		Assert.Equal(0, n);

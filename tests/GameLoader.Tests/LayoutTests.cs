@@ -86,6 +86,16 @@ public class LayoutTests
 	}
 
 	[Fact]
+	public void RowCentresALoneChild()
+	{
+		var g = Add<Row>(NewCanvas(), "row", 300, 100);
+		g.childExpandMode = ChildExpandMode.AvgCenter;
+		var a = Child(g, 60, 30);
+		Frame();
+		Near(120, Place(a)[0]);
+	}
+
+	[Fact]
 	public void ColumnKeepsSidesAndAlignsByPadding()
 	{
 		var canvas = NewCanvas();
@@ -104,6 +114,15 @@ public class LayoutTests
 		Assert.Equal(new[] { 70f, 250f, 60f, 20f }, Place(mid));
 		Near(33 + 70, Place(free)[0]);
 		Near(270, Place(free)[1]);
+
+		// A side set before the object was ever enabled holds once it is.
+		var late = new GameObject("late", typeof(RectTransform));
+		late.SetActive(false);
+		late.AddComponent<UIState>().keepSide = KeepSide.FullSize;
+		late.transform.SetParent(g.transform, false);
+		late.SetActive(true);
+		Frame();
+		Assert.Equal(180f, Place(late.transform)[2]);
 	}
 
 	// The example in CalcAlongAxis and SetChildrenAlongAxis: padding 10, spacing 5, best sizes 30
@@ -198,6 +217,21 @@ public class LayoutTests
 			Assert.Equal(new[] { 40f, 50f }, new[] { Place(cells[y, 1])[0], Place(cells[y, 1])[2] });
 			Near(90, Place(cells[y, 0].transform.parent)[2]);
 		}
+
+		// Past 32 rows and 32 cells a row.
+		var big = Add<VerticalLayoutGroup>(canvas, "big", 300, 100);
+		big.gameObject.AddComponent<TableLayoutGroup>();
+		UIState first = null, last = null;
+		for (int y = 0; y < 33; y++)
+		{
+			var row = Add<Row>(big.gameObject, "row", 10, 20);
+			for (int x = 0; x < (y == 32 ? 33 : 1); x++)
+				last = Child(row, 10 + y, 20);
+			first = first ?? last;
+		}
+		Frame();
+		Near(42, Place(first)[2]);
+		Near(32 * 42, Place(last)[0]);
 	}
 
 	[Fact]

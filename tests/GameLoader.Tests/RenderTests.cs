@@ -172,6 +172,11 @@ public class RenderTests
 		Frame();
 		v = Verts(img);
 		Assert.Equal(v[4].position, v[6].position);
+
+		// The shadow takes on the graphic's alpha: half of half.
+		img.color = new Color(1, 1, 1, 0.5f);
+		Frame();
+		Assert.Equal(64, Verts(img)[0].color.a);
 	}
 
 	[Theory]

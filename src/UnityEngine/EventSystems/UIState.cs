@@ -108,7 +108,7 @@ namespace UnityEngine.EventSystems
 			{ return m_IgnoreLayout; }
 			set
 			{
-				if (SetPropertyUtility.SetStruct(ref m_IgnoreLayout, value))
+				if (SetPropertyUtility.SetStruct(ref m_IgnoreLayout, value) && _has_init)
 				{
 					// 布局根节点会变: 原来的根和新的根都要重新计算
 					layoutRoot.SetLayoutDirtySelf();
@@ -124,7 +124,7 @@ namespace UnityEngine.EventSystems
 			{ return m_UseContentSize; }
 			set
 			{
-				if (SetPropertyUtility.SetStruct(ref m_UseContentSize, value))
+				if (SetPropertyUtility.SetStruct(ref m_UseContentSize, value) && _has_init)
 				{
 					SetLayoutDirty();
 				}
@@ -136,7 +136,7 @@ namespace UnityEngine.EventSystems
 			{ return m_KeepSide; }
 			set
 			{
-				if (SetPropertyUtility.SetStruct(ref m_KeepSide, value))
+				if (SetPropertyUtility.SetStruct(ref m_KeepSide, value) && _has_init)
 				{
 					SetLayoutDirty();
 				}

@@ -50,11 +50,11 @@ namespace UnityEngine.UI
 		private ButtonScaleStyle m_scaleStyle = ButtonScaleStyle.small1;
 
 		private Button m_button;
-		//0~1之间的数,默认值为0.9
+		//由 m_scaleStyle 决定, 见 ButtonScaleUtil
 		private float m_horizontalScale = 0.9f;
-		//0~1之间的数,默认值为0.9
+		//由 m_scaleStyle 决定, 见 ButtonScaleUtil
 		private float m_verticalScale = 0.9f;
-		//0~1之间的数.默认值为0.1
+		//由 m_scaleStyle 决定, 见 ButtonScaleUtil
 		private float m_scaleTime = 0.1f;
 		private Vector3 m_defaultScle = new Vector3(1, 1, 1);
 		// 鼠标是否按下
@@ -75,6 +75,10 @@ namespace UnityEngine.UI
 				m_scaleGameobject = gameObject;
 			}
 			m_button = gameObject.GetComponent<Button>();
+			ButtonScaleInfo info = ButtonScaleUtil.GetScaleInfo(m_scaleStyle);
+			m_horizontalScale = info.m_horizontalScale;
+			m_verticalScale = info.m_verticalScale;
+			m_scaleTime = info.m_scaleTime;
 			if (EnableDelay) {
 				m_button.DelayInvokeTime = m_scaleTime;
 			}else {

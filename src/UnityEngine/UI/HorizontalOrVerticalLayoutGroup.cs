@@ -244,9 +244,9 @@ namespace UnityEngine.UI
 				totalSize += new_size;
 			}
 			
-			// A lone child is passed pos + size/2 as its start, whatever the mode.
+			// A lone child is centred in the size, whatever the mode.
 			if (childCount == 1) {
-				SetChildAlongAxis(0, children[0].rectTransform, axis, pos + size / 2f, sizeChildren[0]);
+				SetChildAlongAxis(0, children[0].rectTransform, axis, pos + (size - sizeChildren[0]) / 2f, sizeChildren[0]);
 				return;
 			}
 

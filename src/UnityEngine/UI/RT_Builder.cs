@@ -104,15 +104,15 @@ namespace UnityEngine.UI
 				Vector3 p1 = vbo[i+1].position;
 				// A quad whose first two vertices share x has zero width. Only vertex 0's alpha is
 				// zeroed, which is the mark VertexBuff.Add checks when it skips empty planes. All
-				// four stored positions are vertex 0 without toLocal.
+				// four stored positions are vertex 0 plus toLocal.
 				if (p0.x == p1.x)
 				{
 					vbo[i].color.a = 0;
 					
-					_pos_list.Add(p0);
-					_pos_list.Add(p0);
-					_pos_list.Add(p0);
-					_pos_list.Add(p0);
+					_pos_list.Add(p0 + toLocal);
+					_pos_list.Add(p0 + toLocal);
+					_pos_list.Add(p0 + toLocal);
+					_pos_list.Add(p0 + toLocal);
 				}
 				else
 				{

@@ -83,7 +83,10 @@ namespace UnityEngine.UI
 
                 buff[i].position.x += x;
                 buff[i].position.y += y;
-                buff[i].color = color;
+                Color32 new_color = color;
+                if (m_UseGraphicAlpha)
+                    new_color.a = (byte)((new_color.a * buff[i].color.a) / 255);
+                buff[i].color = new_color;
             }
         }
 

@@ -2,7 +2,7 @@
  * Gives table cells equal sizes per column. The group's children are rows and their children are
  * cells. On the axis across the stacking direction, each cell's best size is replaced by the
  * largest best size in its column, and then each row recalculates itself. Sizes are gathered in a
- * static 32 by 32 grid shared by all instances.
+ * static grid shared by all instances, 32 by 32 at first and grown to fit a larger table.
  */
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -27,9 +27,18 @@ namespace UnityEngine.UI {
 			var children = state.GetChildrenLayout();
 			int childrenCount = children.Count;
 
+			// 表格超出时扩大
+			int cols = s_tabPos.GetLength(1);
+			for (int y=0; y<childrenCount; ++y) {
+				cols = Mathf.Max(cols, children[y].GetChildrenLayout().Count);
+			}
+			if (childrenCount > s_tabPos.GetLength(0) || cols > s_tabPos.GetLength(1)) {
+				s_tabPos = new float[Mathf.Max(childrenCount, s_tabPos.GetLength(0)), cols];
+			}
+
 			// 地址重置
-			for (int y=0; y<32; ++y) {
-				for (int x=0; x<32; ++x) {
+			for (int y=0; y<s_tabPos.GetLength(0); ++y) {
+				for (int x=0; x<s_tabPos.GetLength(1); ++x) {
 					// Slots without a cell keep float.MinValue, so they never win a column
 					// maximum.
 					s_tabPos[y, x] = float.MinValue;
