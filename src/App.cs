@@ -280,7 +280,6 @@ public static class App
 
 	static void UpdateConfig()
 	{
-		Config config = App.config;
 		Log.EnableGameState = config.trace_game_state;
 		Log.EnableNetLog = config.trace_net;
 		Log.EnableUI = config.trace_ui;

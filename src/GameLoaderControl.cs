@@ -785,12 +785,12 @@ public partial class GameLoaderControl
             Rect rc = new Rect(0, 0, Screen.width, Screen.height);
 
             Rect rc1, rc2, rc3;
-            float x;
+            float y;
 
             // platform
             {
-                x = GUIScale.Scale(100);
-                int idx = DrawButtonList(rc, x, plat_names, plat_width, plat_height, plat_gap,
+                y = GUIScale.Scale(100);
+                int idx = DrawButtonList(rc, y, plat_names, plat_width, plat_height, plat_gap,
                                          out rc1);
                 if (idx >= 0)
                 {
@@ -800,15 +800,15 @@ public partial class GameLoaderControl
 
             // qt
             {
-                x = rc1.yMax + plat_gap;
-                qt_sel = DrawToggleList(rc, x, qt_sel, qt_names, qt_width, qt_height, qt_gap,
+                y = rc1.yMax + plat_gap;
+                qt_sel = DrawToggleList(rc, y, qt_sel, qt_names, qt_width, qt_height, qt_gap,
                                         out rc2);
             }
 
             // lang
             {
-                x = rc2.yMax + plat_gap;
-                lang_sel = DrawToggleList(rc, x, lang_sel, lang_names, lang_width, lang_height, lang_gap,
+                y = rc2.yMax + plat_gap;
+                lang_sel = DrawToggleList(rc, y, lang_sel, lang_names, lang_width, lang_height, lang_gap,
                                           out rc3);
             }
         };
@@ -889,14 +889,14 @@ public partial class GameLoaderControl
             {
                 string title = LocalLang.GetLang("privacy_title");
                 string content = LocalLang.GetLang("privacy_content");
-                string accpet = LocalLang.GetLang("privacy_buttonaccept");
+                string accept = LocalLang.GetLang("privacy_buttonaccept");
                 string detail = LocalLang.GetLang("privacy_buttondetail");
 
                 App.sdk.CallSDKFunc("ShowEuPrivacy", new[]
                 {
                     title,
                     content,
-                    accpet,
+                    accept,
                     detail,
                     "http://privacy.example/?act=service.privacy&lang=en"
                 });
@@ -1023,10 +1023,9 @@ public partial class GameLoaderControl
                     bytes = www.Bytes;
                     www.Dispose();
 
-                    byte[] ori_bytes = bytes;
                     on_init_ok = delegate
                     {
-                        Log.LogInfo("save lcoal dat, fname:{0}", local_dat_fname);
+                        Log.LogInfo("save local dat, fname:{0}", local_dat_fname);
                         ZipUtils.DecompressFast(bytes);
                         File.WriteAllBytes(local_dat_fname, bytes);
                         local_vi.SetDllVer(remote_version_num);
@@ -1037,8 +1036,7 @@ public partial class GameLoaderControl
                 try
                 {
                     bytes = ZipUtils.DecompressFast(bytes);
-                    byte[] bytes2 = ZipUtils.Decompress(bytes);
-                    df.AddData(dll_name, bytes2);
+                    df.AddData(dll_name, ZipUtils.Decompress(bytes));
                 }
                 catch (Exception)
                 {

@@ -162,8 +162,7 @@ public class HpBarBehaviour : UIBehaviour, IResourceOwner
             return;
         }
         float delta = now - _time_start;
-        float end_rate = duration;
-        float rate = Mathf.Clamp01(delta / end_rate);
+        float rate = Mathf.Clamp01(delta / duration);
         _cur_value = Mathf.Lerp(_start_value, _value, rate);
         UpdateUI();
     }
@@ -216,17 +215,13 @@ public class HpBarBehaviour : UIBehaviour, IResourceOwner
     {
         BarValue[] vs = s_bar_values;
 
-        float v0 = ani_value;
+        int frame0 = Mathf.FloorToInt(ani_value);
+        int frame1 = Mathf.FloorToInt(value);
 
-        float value1 = value;
+        float rate0 = ani_value - frame0;
+        float rate1 = value - frame1;
 
-        int frame0 = Mathf.FloorToInt(v0);
-        int frame1 = Mathf.FloorToInt(value1);
-
-        float rate0 = v0 - frame0;
-        float rate1 = value1 - frame1;
-
-        if (v0 > value1)
+        if (ani_value > value)
         {
             if (frame0 > frame1)
             {
@@ -260,8 +255,7 @@ public class HpBarBehaviour : UIBehaviour, IResourceOwner
         }
 
         vs[1].Set(frame1, 0, rate1);
-        int f1 = frame1 - 1;
-        vs[0].Set(f1, 0, 1);
+        vs[0].Set(frame1 - 1, 0, 1);
     }
 
     /// <summary>

@@ -19,13 +19,13 @@ namespace game_loader
 
 			string ok_text = LocalLang.GetLang("btn_ok");
 			string cancel_text = LocalLang.GetLang("btn_cancel");
-			Vector2 sz1 = lab_style.CalcSize(new GUIContent(msg));
+			Vector2 sz_msg = lab_style.CalcSize(new GUIContent(msg));
 			Vector2 sz_ok = btn_style.CalcSize(new GUIContent(ok_text));
 			Vector2 sz_cancel = btn_style.CalcSize(new GUIContent(cancel_text));
 
 			// The message is centred on screen, the two buttons side by side below it.
 			float gap = GUIScale.Scale(20);
-			Rect lab_rc = new Rect((Screen.width - sz1.x) / 2, (Screen.height - sz1.y) / 2, sz1.x, sz1.y);
+			Rect lab_rc = new Rect((Screen.width - sz_msg.x) / 2, (Screen.height - sz_msg.y) / 2, sz_msg.x, sz_msg.y);
 			float btn_x = (Screen.width - sz_ok.x - gap - sz_cancel.x) / 2;
 			Rect ok_rc = new Rect(btn_x, lab_rc.yMax + gap, sz_ok.x, sz_ok.y);
 			Rect cancel_rc = new Rect(ok_rc.xMax + gap, ok_rc.y, sz_cancel.x, sz_cancel.y);

@@ -26,8 +26,7 @@ public static class TextParser
 			return dict;
 		}
 
-		string[] lines = text.Split('\n');
-		foreach (string line0 in lines)
+		foreach (string line0 in text.Split('\n'))
 		{
 			string line = line0.Trim();
 			if (line.Length == 0 || line[0] == '#' || line[0] == ';')
@@ -500,8 +499,7 @@ public static class ConfigFileUtils
 
 		string oldest = null;
 		VersionNum oldest_num = null;
-		string[] arr = StringUtils.ParseStringArr(value, ',');
-		foreach (string s in arr)
+		foreach (string s in StringUtils.ParseStringArr(value, ','))
 		{
 			VersionNum num = new VersionNum(s);
 			if (oldest == null || num.Compare(oldest_num, int.MaxValue) < 0)

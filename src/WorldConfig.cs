@@ -66,10 +66,10 @@ public static class WorldConfig
 			Hashtable langs = data["langs"] as Hashtable;
 			foreach (DictionaryEntry kv in langs)
 			{
-				string area_id = (string)kv.Key;
+				string lang_id = (string)kv.Key;
 				Hashtable ht = (Hashtable)kv.Value;
 
-				LangInfo info = ParseLangInfo(area_id, ht);
+				LangInfo info = ParseLangInfo(lang_id, ht);
 				_langs.Add(info);
 			}
 		}
@@ -83,8 +83,8 @@ public static class WorldConfig
 		try
 		{
 			_areas = new List<AreaInfo>();
-			Hashtable routers = data["areas"] as Hashtable;
-			foreach (DictionaryEntry kv in routers)
+			Hashtable areas = data["areas"] as Hashtable;
+			foreach (DictionaryEntry kv in areas)
 			{
 				string area_id = (string)kv.Key;
 				Hashtable ht = (Hashtable)kv.Value;
@@ -162,12 +162,12 @@ public static class WorldConfig
 			}
 		}
 
-		foreach (var kv in _langs)
+		foreach (var info in _langs)
 		{
-			if (kv.langs == null) { continue; }
-			if (System.Array.IndexOf(kv.langs, device_lang_id) >= 0)
+			if (info.langs == null) { continue; }
+			if (System.Array.IndexOf(info.langs, device_lang_id) >= 0)
 			{
-				return kv.id;
+				return info.id;
 			}
 		}
 		return "en";
@@ -175,12 +175,12 @@ public static class WorldConfig
 
 	public static AreaInfo GetAreaByDevice(string device_location_id)
 	{
-		foreach (var kv in _areas)
+		foreach (var info in _areas)
 		{
-			if (kv.locations == null) { continue; }
-			if (System.Array.IndexOf(kv.locations, device_location_id) >= 0)
+			if (info.locations == null) { continue; }
+			if (System.Array.IndexOf(info.locations, device_location_id) >= 0)
 			{
-				return Translate(kv);
+				return Translate(info);
 			}
 		}
 

@@ -358,7 +358,6 @@ namespace mygui2
 
 			GraphicRaycaster ray = go.GetOrCreateComponent<GraphicRaycaster>();
 			ray.enabled = panel.mouseEnabled;
-			UIState state = go.GetComponent<UIState>();
 
 			PanelInfo info = new PanelInfo()
 			{
