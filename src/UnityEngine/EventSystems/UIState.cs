@@ -71,7 +71,7 @@ namespace UnityEngine.EventSystems
 		[NonSerialized]
 		int _layout_rebuild_count; // 避免重新更新
 		[NonSerialized]
-		int _graphic_reguild_count;
+		int _graphic_rebuild_count;
 		[NonSerialized]
 		List<UIState> _children_layout; // 当前节点的layout子节点列表
 		[NonSerialized]
@@ -434,9 +434,9 @@ namespace UnityEngine.EventSystems
 
 		public void SetGraphicDrity()
 		{
-			if (_graphic_reguild_count != s_graphic_rebuild_count)
+			if (_graphic_rebuild_count != s_graphic_rebuild_count)
 			{
-				_graphic_reguild_count = s_graphic_rebuild_count;
+				_graphic_rebuild_count = s_graphic_rebuild_count;
 				s_graphic_rebuild_list.Add(this);
 			}
 		}
@@ -444,7 +444,7 @@ namespace UnityEngine.EventSystems
 		public bool IsLayoutDirty
 		{ get { return _layout_rebuild_count == s_layout_rebuild_count; } }
 		public bool IsGraphicDirty
-		{ get { return _graphic_reguild_count == s_graphic_rebuild_count; } }
+		{ get { return _graphic_rebuild_count == s_graphic_rebuild_count; } }
 
 		[Conditional("EDIT_MODE")]
 		void AssertNotInLayoutRebuild()

@@ -56,7 +56,7 @@ namespace UnityEngine.UI
 		private float m_verticalScale = 0.9f;
 		//由 m_scaleStyle 决定, 见 ButtonScaleUtil
 		private float m_scaleTime = 0.1f;
-		private Vector3 m_defaultScle = new Vector3(1, 1, 1);
+		private Vector3 m_defaultScale = new Vector3(1, 1, 1);
 		// 鼠标是否按下
 		private bool isPointerDown;
 		// 是否被选中
@@ -84,13 +84,13 @@ namespace UnityEngine.UI
 			}else {
 				m_button.DelayInvokeTime = 0;
 			}
-			m_defaultScle = m_scaleGameobject.transform.localScale;
+			m_defaultScale = m_scaleGameobject.transform.localScale;
 		}
 
 		protected override void OnDisable()
 		{
 			// 停用时候，恢复按钮大小，不然会不在原始位置
-			m_scaleGameobject.transform.localScale = m_defaultScle;
+			m_scaleGameobject.transform.localScale = m_defaultScale;
 		}
 		public float easeInOut(float t, float b, float c, float d)
 		{
@@ -114,12 +114,12 @@ namespace UnityEngine.UI
 				// 动画进行中
 				if (isPointerDown)
 				{
-					Vector3 v = Vector3.Lerp(m_defaultScle, new Vector3(m_defaultScle.x*m_horizontalScale, m_defaultScle.y*m_verticalScale, m_defaultScle.z), run);
+					Vector3 v = Vector3.Lerp(m_defaultScale, new Vector3(m_defaultScale.x*m_horizontalScale, m_defaultScale.y*m_verticalScale, m_defaultScale.z), run);
 					m_scaleGameobject.transform.localScale = v;
 				}
 				else
 				{
-					Vector3 v = Vector3.Lerp(new Vector3(m_defaultScle.x*m_horizontalScale, m_defaultScle.y*m_verticalScale, m_defaultScle.z), m_defaultScle, run);
+					Vector3 v = Vector3.Lerp(new Vector3(m_defaultScale.x*m_horizontalScale, m_defaultScale.y*m_verticalScale, m_defaultScale.z), m_defaultScale, run);
 					m_scaleGameobject.transform.localScale = v;
 				}
 				// 动画完成
@@ -128,7 +128,7 @@ namespace UnityEngine.UI
 					// 停止动画
 					m_playeffect = false;
 					if (!isPointerDown) {
-						m_scaleGameobject.transform.localScale = m_defaultScle;
+						m_scaleGameobject.transform.localScale = m_defaultScale;
 					}
 				}
 			}

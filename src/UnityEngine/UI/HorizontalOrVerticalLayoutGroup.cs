@@ -58,7 +58,7 @@ namespace UnityEngine.UI
 			float combinedPadding = (axis == 0 ? padding.horizontal : padding.vertical);
 			// Flexible sizes count only in Fill and Native; every other mode reports zero
 			// flexibility.
-			bool alongOtherAxis = (childExpandMode == ChildExpandMode.Fill || childExpandMode == ChildExpandMode.Native);
+			bool useFlexible = (childExpandMode == ChildExpandMode.Fill || childExpandMode == ChildExpandMode.Native);
 
 			float totalMin = combinedPadding;
 			float totalPreferred = combinedPadding;
@@ -67,16 +67,16 @@ namespace UnityEngine.UI
 			// True on the cross axis (axis 1 of a horizontal group, axis 0 of a vertical one),
 			// where the group is as large as its largest child; otherwise child sizes are summed
 			// along the stacking axis.
-			bool alongOtherAxis2 = (isVertical ^ (axis == 1));
+			bool alongOtherAxis = (isVertical ^ (axis == 1));
 			for (int i = 0; i < children.Count; i++)
 			{
 				UIState child = children[i];
 				// self_size stays 0, so totalMin ends up as padding plus spacing only.
 				float self_size = 0f;
 				float min = child.GetBestSize(axis);
-				float flexible = alongOtherAxis ? child.GetFlexibleSize(axis) : 0f;
+				float flexible = useFlexible ? child.GetFlexibleSize(axis) : 0f;
 
-				if (alongOtherAxis2) {
+				if (alongOtherAxis) {
 					totalMin = Mathf.Max(self_size + combinedPadding, totalMin);
 					totalPreferred = Mathf.Max(min + combinedPadding, totalPreferred);
 					totalFlexible = Mathf.Max(flexible, totalFlexible);
@@ -95,7 +95,7 @@ namespace UnityEngine.UI
 
 			// Removes the spacing added after the last child. Example: padding 10, spacing 5 and
 			// best sizes 30 and 40 give 10+30+5+40+5-5 = 85.
-			if (!alongOtherAxis2 && children.Count > 0) {
+			if (!alongOtherAxis && children.Count > 0) {
 				totalMin -= spacing;
 				totalPreferred -= spacing;
 			}
@@ -119,20 +119,20 @@ namespace UnityEngine.UI
 				return;
 			}
 			
-			bool alongOtherAxis = (childExpandMode == ChildExpandMode.Fill || childExpandMode == ChildExpandMode.Native);
+			bool useFlexible = (childExpandMode == ChildExpandMode.Fill || childExpandMode == ChildExpandMode.Native);
 
 			float size = rectTransform.rect.size[axis];
 			// Space left for children once padding on both sides is removed.
 			float innerSize = size - (axis == 0 ? padding.horizontal : padding.vertical);
 
-			bool alongOtherAxis2 = (isVertical ^ (axis == 1));
-			if (alongOtherAxis2) {
+			bool alongOtherAxis = (isVertical ^ (axis == 1));
+			if (alongOtherAxis) {
 				for (int i = 0; i < children.Count; i++)
 				{
 					UIState child = children[i];
 					
 					float min = child.GetBestSize(axis);
-					float flexible = alongOtherAxis ? child.GetFlexibleSize(axis) : 0;
+					float flexible = useFlexible ? child.GetFlexibleSize(axis) : 0;
 					
 					KeepSide keep_side = child.keepSide;
 					float required_space;
@@ -166,7 +166,7 @@ namespace UnityEngine.UI
 
 				// The Avg modes hand the inner size to ExpandChildren and return early, still
 				// running PostLayout on axis 1.
-				if (!alongOtherAxis) {
+				if (!useFlexible) {
 					ExpandChildren(axis, innerSize, pos, min_max_lerp);
 					if (axis == 1) {
 						PostLayout();
@@ -196,7 +196,7 @@ namespace UnityEngine.UI
 					UIState child = children[i];
 					
 					float min = child.GetBestSize(axis);
-					float flexible = alongOtherAxis ? child.GetFlexibleSize(axis) : 0;
+					float flexible = useFlexible ? child.GetFlexibleSize(axis) : 0;
 
 					if(childExpandMode == ChildExpandMode.Native) {
 						flexible = Mathf.Max(flexible, 1);

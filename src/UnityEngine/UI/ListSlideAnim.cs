@@ -154,11 +154,11 @@ namespace UnityEngine.UI
         /// Logs and disables the component, which stops later LateUpdate calls, but the current
         /// call carries on.
         /// </summary>
-        void AssetObj(UnityEngine.Object obj, string msg)
+        void AssertObj(UnityEngine.Object obj, string msg)
         {
             if (obj == null)
             {
-                Log.LogError("AssetObj failed, msg:{0}", msg);
+                Log.LogError("AssertObj failed, msg:{0}", msg);
                 enabled = false;
             }
         }
@@ -170,7 +170,7 @@ namespace UnityEngine.UI
             float rate_start_end = 1f - _line_rate;
 
             RectTransform rt = transform as RectTransform;
-            AssetObj(rt, "no rt");
+            AssertObj(rt, "no rt");
             int n = rt.childCount;
             // m is the last row's zero-based index; with one row it is 0 and the row starts at 0.
             float m = n - 2;
@@ -179,10 +179,10 @@ namespace UnityEngine.UI
             for (int i = 1; i < n; i++)
             {
                 Transform t2 = rt.GetChild(i);
-                AssetObj(t2, "no t2");
+                AssertObj(t2, "no t2");
 
                 UnityEngine.EventSystems.UIState sp2 = t2.GetComponent<UnityEngine.EventSystems.UIState>();
-                AssetObj(sp2, "no state2");
+                AssertObj(sp2, "no state2");
                 sp2.keepSide = KeepSide.FreePos;
 
                 float min_rate = m <= 0 ? 0 : (i - 1) / m;
@@ -200,7 +200,7 @@ namespace UnityEngine.UI
                 float rate_pos = Mathf.Clamp01((rate - rate_start) / _line_rate);
 
                 RectTransform rt2 = t2.GetComponent<RectTransform>();
-                AssetObj(rt2, "no rt2");
+                AssertObj(rt2, "no rt2");
                 float w = rt2.rect.size[_move_axis];
                 // For example, a row 400 wide with distance_rate 0.2 moves at most 80 units.
                 float x = Mathf.Lerp(0, w * distance_rate, rate_pos);
@@ -217,7 +217,7 @@ namespace UnityEngine.UI
                 }
                 rt2.SetInsetAndSizeFromParentEdge(side, x + offx, w);
                 CanvasGroup cg = t2.gameObject.GetOrCreateComponent<CanvasGroup>();
-                AssetObj(cg, "no cg2");
+                AssertObj(cg, "no cg2");
                 cg.alpha = Mathf.Lerp(1, 0, rate_pos);
             }
         }

@@ -155,8 +155,8 @@ namespace UnityEngine.UI
 					// The quad becomes a w-by-w square lowered by w/8: with w 40 and a bottom of
 					// -20, the bottom moves to -25 and the top to 15.
 					float w = p1.x-p0.x;		// 计算新宽度, X 不变
-					float new_w = w * 0.125f/*40/320*/;
-					p2.y = p3.y = p2.y-new_w;	// 缩小高度
+					float drop = w * 0.125f/*40/320*/;
+					p2.y = p3.y = p2.y-drop;	// 缩小高度
 					p0.y = p1.y = p2.y+w;	// 调整 Y
 					
 					x_next = p1.x;

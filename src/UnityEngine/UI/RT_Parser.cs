@@ -46,10 +46,10 @@ namespace UnityEngine.UI
 			sb.AppendFormat("  display_text:{0}\n", Encode(_display_text));
 			sb.AppendFormat("  tags:\n");
 			
-			const string start = "    type:{0}, text:{1}, disp:{2}, face_id:{3},{4}/{5}, link_id:{6}, index:{7}\n";
+			const string fmt = "    type:{0}, text:{1}, disp:{2}, face_id:{3},{4}/{5}, link_id:{6}, index:{7}\n";
 			foreach (RT_TagInfo tag in _tag_list)
 			{
-				sb.AppendFormat(start, tag.type, Encode(tag.text), Encode(tag.display_text),
+				sb.AppendFormat(fmt, tag.type, Encode(tag.text), Encode(tag.display_text),
 					tag.face_id, tag.face_sub_id, tag.face_char_num, tag.link_id, tag.index);
 			}
 		}

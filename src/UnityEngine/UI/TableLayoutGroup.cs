@@ -65,11 +65,11 @@ namespace UnityEngine.UI {
 			}
 
 			// 设置宽度
-			for(int centerTab = 0; centerTab < count; centerTab++) {
-				float maxSize = s_tabPos[0, centerTab];
+			for(int x = 0; x < count; x++) {
+				float maxSize = s_tabPos[0, x];
 
-				for (int frontTab = 1; frontTab < childrenCount; frontTab++) {
-					float w = s_tabPos[frontTab, centerTab];
+				for (int y = 1; y < childrenCount; y++) {
+					float w = s_tabPos[y, x];
 
 					if(w > maxSize) {
 						maxSize = w;
@@ -77,7 +77,7 @@ namespace UnityEngine.UI {
 				}
 
 				// Row 0 doubles as the result row that holds each column's maximum.
-				s_tabPos[0, centerTab] = maxSize;
+				s_tabPos[0, x] = maxSize;
 			}
 
 			for (int y=0; y<childrenCount; ++y) {

@@ -142,9 +142,9 @@ namespace UnityEngine.UI {
 		private void AlignSameTabSize( UIVertex[] verts, int num_char ) {
 			//	TextAlignMode.SameTabSize の際の処理
 
-			var m_text = graphic as Text;
+			var txt = graphic as Text;
 
-			var text = m_text.DisplayText;
+			var text = txt.DisplayText;
 			if( num_char != text.Length ) {	// 改行はUIVertex作られないので＋が必要。
 				Log.LogError( "num char != text_len , num_char:" + num_char + ", str_len:" + text.Length + ", str:" + text + ", path:" + ugui_ext.GetPath( gameObject ) );
 				return;
@@ -228,7 +228,7 @@ namespace UnityEngine.UI {
 					float pos = s_tabPos[row_id, col_id];
 
 					//	調整
-					AlignColumun( verts, row_id, col_id, pos_begin, char_id, pos_left, pos );
+					AlignColumn( verts, row_id, col_id, pos_begin, char_id, pos_left, pos );
 
 					//	次の調整の開始位置を計算
 					pos_begin = char_id + 1; // 次の文字から
@@ -251,7 +251,7 @@ namespace UnityEngine.UI {
 		}
 
 		// アラインモードごとに列の調整を行う
-		private void AlignColumun( UIVertex[] verts, int line_id, int tab_idx, int idx1, int idx2, float left, float right ) {
+		private void AlignColumn( UIVertex[] verts, int line_id, int tab_idx, int idx1, int idx2, float left, float right ) {
 			if ( idx1 >= idx2 )	{
 				return;
 			}
@@ -267,16 +267,16 @@ namespace UnityEngine.UI {
 
 
 			switch ( mode ) {
-			case ColumnAlignMode.Left:		AlignColumun( verts, idx1, idx2, left, right, 0.0f );			break;
-			case ColumnAlignMode.Center:	AlignColumun( verts, idx1, idx2, left, right, 0.5f );			break;
-			case ColumnAlignMode.Right:		AlignColumun( verts, idx1, idx2, left, right, 1.0f );			break;
+			case ColumnAlignMode.Left:		AlignColumn( verts, idx1, idx2, left, right, 0.0f );			break;
+			case ColumnAlignMode.Center:	AlignColumn( verts, idx1, idx2, left, right, 0.5f );			break;
+			case ColumnAlignMode.Right:		AlignColumn( verts, idx1, idx2, left, right, 1.0f );			break;
 
 			case ColumnAlignMode.AvgSpace: AlignAvgSpace( verts, false, idx1, idx2, left, right);			break;
 			case ColumnAlignMode.AvgSpaceEdge: AlignAvgSpace( verts, true, idx1, idx2, left, right);		break;
 			}
 		}
 
-		private void AlignColumun( UIVertex[] verts, int idx1, int idx2, float left, float right, float skip_rate ) {
+		private void AlignColumn( UIVertex[] verts, int idx1, int idx2, float left, float right, float skip_rate ) {
 			float rcWidth = right - left;
 
 			//	文字サイズを調べて、足りない時は、空白を追加していく
