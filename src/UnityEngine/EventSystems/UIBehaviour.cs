@@ -99,11 +99,9 @@ namespace UnityEngine.EventSystems
             {
                 BordcastEvent(this, type, data);
             }
-            GameObject sg = this.gameObject;
             // The lookup starts at this GameObject; when no IUIEventListener is found, only the
             // static subscribers see the event.
-            object o = ugui_ext.GetComponentInParentEx(sg, typeof(IUIEventListener));
-            IUIEventListener listener = o as IUIEventListener;
+            IUIEventListener listener = ugui_ext.GetComponentInParentEx(gameObject, typeof(IUIEventListener)) as IUIEventListener;
             if (listener != null)
             {
                 listener.HandleEvent(this, type, data);
@@ -184,9 +182,9 @@ namespace UnityEngine.EventSystems
 
         public void SetLayoutDirty()
         {
-            // The bool cast uses Unity's object check, so nothing happens before InitState or
-            // after the UIState component is destroyed.
-            if((bool)_state)
+            // The check uses Unity's object bool, so nothing happens before InitState or after the
+            // UIState component is destroyed.
+            if(_state)
                 _state.SetLayoutDirty();
         }
 
@@ -201,13 +199,13 @@ namespace UnityEngine.EventSystems
             if(CanvasUpdateRegistry.IsRebuildingLayout())
                 return;
 
-            if ((bool)_state && _state.IsLayoutRoot)
+            if (_state && _state.IsLayoutRoot)
                 _state.SetLayoutDirty();
         }
 
         public void SetGraphicDirty()
         {
-            if ((bool)_state)
+            if (_state)
                 _state.SetGraphicDrity();
         }
     }

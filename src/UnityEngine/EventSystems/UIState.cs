@@ -344,8 +344,7 @@ namespace UnityEngine.EventSystems
 
 		public List<UIState> GetLayoutTree()
 		{
-			List<UIState> ret = new List<UIState>();
-			return ret;
+			return new List<UIState>();
 		}
 
 		// 布局根节点
@@ -569,7 +568,6 @@ namespace UnityEngine.EventSystems
 		{
 			float size;
 			float flexible = 0;
-			string sz_from;
 			float min_size = -1;
 			if (_group != null && _group.enabled)
 			{
@@ -587,7 +585,6 @@ namespace UnityEngine.EventSystems
 					if (p != null)
 					{
 						size = p.rectTransform.rect.size[axis];
-						sz_from = "parent";
 						var g = p._group;
 						if (g != null && g.enabled)
 						{
@@ -605,31 +602,26 @@ namespace UnityEngine.EventSystems
 					else
 					{
 						size = 0;
-						sz_from = "empty";
 					}
 				}
 				else if (min_size >= 0)
 				{
 					size = min_size;
-					sz_from = "group";
 				}
 				else if (_graphic != null && _graphic.enabled)
 				{
 					// 取大小当自己的长度
 					size = _graphic.GetBestSize(axis);
-					sz_from = "graphic";
 				}
 				else
 				{
 					size = 0;
-					sz_from = "empty";
 				}
 			}
 			else
 			{
 				// 取当前控件的值不做修改
 				size = _rect_transform.rect.size[axis];
-				sz_from = "current";
 			}
 
 			if (_element != null && _element.enabled)
@@ -708,14 +700,13 @@ namespace UnityEngine.EventSystems
 			try
 			{
 				_is_layout_root = true; // 强制当前节点为计算的节点
-				var self = this;
 
-				self._layout_rebuild_count = 0;
-				s_layout_rebuild_list.Remove(self);
+				_layout_rebuild_count = 0;
+				s_layout_rebuild_list.Remove(this);
 				s_children_layout_count++;
-				self.Rebuild(CanvasUpdate.Prelayout);
-				self.Rebuild(CanvasUpdate.Layout);
-				self.Rebuild(CanvasUpdate.PostLayout);
+				Rebuild(CanvasUpdate.Prelayout);
+				Rebuild(CanvasUpdate.Layout);
+				Rebuild(CanvasUpdate.PostLayout);
 			}
 			finally
 			{
@@ -812,8 +803,7 @@ namespace UnityEngine.EventSystems
 			go.GetComponentsInChildren<UIState>(true, s_state_list);
 			for (int i = 0; i < s_state_list.Count; i++)
 			{
-				var s = s_state_list[i];
-				s.ClearTmpGo();
+				s_state_list[i].ClearTmpGo();
 			}
 			s_state_list.Clear();
 		}

@@ -29,8 +29,7 @@ namespace UnityEngine.UI
 
 		protected virtual void Update ()
 		{
-			float t = Time.time;		
-			float progress = Mathf.Sin (t % _half_circle_sec * (180f / _half_circle_sec) * Mathf.Deg2Rad);
+			float progress = Mathf.Sin (Time.time % _half_circle_sec * (180f / _half_circle_sec) * Mathf.Deg2Rad);
 			_canvas_group.alpha = progress;
 		}
 	}

@@ -41,8 +41,7 @@ namespace UnityEngine.UI {
 				if ( i < trans.childCount ) {
 					child = trans.GetChild( i );
 				} else {
-					var new_obj = new GameObject();
-					child = new_obj.AddComponent<RectTransform>();
+					child = new GameObject().AddComponent<RectTransform>();
 					child.SetParent( trans, false );
 				}
 
@@ -106,8 +105,7 @@ namespace UnityEngine.UI {
 					continue;
 				}
 
-				string name = digit_num.ToString();
-				ret.Add( new ItemInfo() { sprite = digit_sprite, name = name } );
+				ret.Add( new ItemInfo() { sprite = digit_sprite, name = digit_num.ToString() } );
 			} while ( work_val > 0 );
 
 			if ( sign_sprite != null ) {

@@ -114,13 +114,11 @@ namespace UnityEngine.UI
 				// 动画进行中
 				if (isPointerDown)
 				{
-					Vector3 v = Vector3.Lerp(m_defaultScale, new Vector3(m_defaultScale.x*m_horizontalScale, m_defaultScale.y*m_verticalScale, m_defaultScale.z), run);
-					m_scaleGameobject.transform.localScale = v;
+					m_scaleGameobject.transform.localScale = Vector3.Lerp(m_defaultScale, new Vector3(m_defaultScale.x*m_horizontalScale, m_defaultScale.y*m_verticalScale, m_defaultScale.z), run);
 				}
 				else
 				{
-					Vector3 v = Vector3.Lerp(new Vector3(m_defaultScale.x*m_horizontalScale, m_defaultScale.y*m_verticalScale, m_defaultScale.z), m_defaultScale, run);
-					m_scaleGameobject.transform.localScale = v;
+					m_scaleGameobject.transform.localScale = Vector3.Lerp(new Vector3(m_defaultScale.x*m_horizontalScale, m_defaultScale.y*m_verticalScale, m_defaultScale.z), m_defaultScale, run);
 				}
 				// 动画完成
 				if (run >= 1 )

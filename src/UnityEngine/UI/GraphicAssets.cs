@@ -108,17 +108,15 @@ namespace UnityEngine.UI
 
         static Material CreateMaterial(string sdr_name, string mat_name)
         {
-            Shader sdr = Shader.Find(sdr_name); // 找出 Shader
             // DontSave keeps the material out of saved scenes and out of
             // Resources.UnloadUnusedAssets.
-            return new Material(sdr) { hideFlags = HideFlags.DontSave, name = mat_name };
+            return new Material(Shader.Find(sdr_name)) { hideFlags = HideFlags.DontSave, name = mat_name };
         }
 
         static Texture2D CreateTextureUnit(Color color)
         {
-            Texture2D tex = Texture2D.whiteTexture;
             // One pixel, no mipmaps, in the same format as the built-in white texture.
-            Texture2D tex2d = new Texture2D(1, 1, tex.format, false);
+            Texture2D tex2d = new Texture2D(1, 1, Texture2D.whiteTexture.format, false);
             tex2d.SetPixel(0, 0, color);
             // Apply uploads the pixel set above to the GPU; without it the texture would not show
             // the new color when drawn.

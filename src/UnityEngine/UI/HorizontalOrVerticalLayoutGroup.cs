@@ -158,11 +158,10 @@ namespace UnityEngine.UI
 			}
 			else {
 				float pos = (axis == 0 ? padding.left : padding.top);
-				float min_max_lerp = 0;
 				float this_size = _total_best_size[axis];
 
 				// Fixed at 1, so ExpandChildren always uses each child's full best size.
-				min_max_lerp = 1f;
+				float min_max_lerp = 1f;
 
 				// The Avg modes hand the inner size to ExpandChildren and return early, still
 				// running PostLayout on axis 1.

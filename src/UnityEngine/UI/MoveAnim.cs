@@ -61,8 +61,7 @@ namespace UnityEngine.UI
             // object at the offset start with alpha 0.
             float delta = Time.time - _time_start - wait;
             float rate = Mathf.Clamp01(delta / duration);
-            Vector2 pos = Vector2.Lerp(_pos0, _pos1, rate);
-            _rt.anchoredPosition = pos;
+            _rt.anchoredPosition = Vector2.Lerp(_pos0, _pos1, rate);
             if (_cg != null)
             {
                 _cg.alpha = rate;

@@ -67,7 +67,7 @@ namespace UnityEngine.UI
 			List<RT_TagInfo>	tag_list = parser.TagList;
 			int					vbo_len = vbo.Length;
 			
-			_valid = tag_list != null && tag_list.Count >= 0
+			_valid = tag_list != null
 				&& mgr != null && vbo_len > 0;
 			// An empty vertex array or a missing manager leaves _valid false and keeps the
 			// previous _parser, _mgr and lists unchanged.

@@ -175,8 +175,7 @@ namespace UnityEngine.UI {
 			for( ; char_id < num_char; ++char_id ) {
 				var ch = s_charArr[char_id];
 				if( ch == '\t' || ch == '|' || ch == '\n' ) {
-					float buf = verts[char_id * 4].position.x;
-					s_tabPos[row_id, col_id] = buf;
+					s_tabPos[row_id, col_id] = verts[char_id * 4].position.x;
 					++col_id;
 					if( col_id > max_c ) {
 						max_c = col_id;
@@ -204,8 +203,7 @@ namespace UnityEngine.UI {
 					}
 				}
 				for( int r = 0; r < max_r; ++r ) {
-					float tb_err = s_tabPos[r, c];
-					float dlt = max_pos - tb_err;	// 位置合わせの
+					float dlt = max_pos - s_tabPos[r, c];	// 位置合わせの
 					if( dlt != 0) {
 						for( int tmp_c = c; tmp_c < max_c; ++tmp_c ) {
 							s_tabPos[r, tmp_c] += dlt; // 残りの場所を全部変える（無駄ではあるが・・）
