@@ -132,8 +132,7 @@ namespace UnityEngine
 		internal void CallStart()
 		{
 			m_Started = true;
-			object r = SendMessageTo("Start");
-			IEnumerator e = r as IEnumerator;
+			IEnumerator e = SendMessageTo("Start") as IEnumerator;
 			if (e != null) StartCoroutine(e);
 		}
 

@@ -44,7 +44,6 @@ namespace UnityEngine
 		{
 			s_Skin = null;
 			s_DefaultSkin = null;
-			s_Items = new List<string>();
 			BeginFrame();
 		}
 

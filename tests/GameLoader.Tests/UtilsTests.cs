@@ -304,7 +304,7 @@ namespace GameLoader.Tests
 		{
 			GUIScale.UpdateScale(w, h);
 			Assert.Equal(size, GUIScale.Scale(18));
-			GUIScale.UpdateScale(1280, 720);
+			GUIScale.UpdateScale(Screen.width, Screen.height);
 		}
 	}
 }
